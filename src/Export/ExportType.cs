@@ -1,0 +1,11 @@
+namespace Export
+{
+	public enum ExportType
+	{
+		QTI,
+		HTML,
+		SCORM,
+		QMPERCEPTION,
+		QTI2
+	}
+}

@@ -1,0 +1,11 @@
+using Maticsoft.DBUtility;
+
+namespace Export
+{
+    class ToWord
+    {
+        public ToWord()
+        {
+        }
+    }
+}
