@@ -1,4 +1,3 @@
-using Maticsoft.DBUtility;
 
 namespace Export
 {
