@@ -31,6 +31,7 @@ namespace Export.Command
             {
                 product = new RvtProduct();
                 product.id = element.Id.IntegerValue;
+                product.catId = element.Category != null ? element.Category.Id.IntegerValue : ElementId.InvalidElementId.IntegerValue;
                 productMap.Add(product.id, product);
                 context.rvtBim.products.Add(product);
 

@@ -44,6 +44,20 @@ namespace Export.Command
         }
 
         /// <summary>
+        /// 把元素放到它所在层级的节点下，没有层级的放到“其他”下
+        /// </summary>
+        /// <param name="element"></param>
+        public void AddElement(Element element)
+        {
+            TreeNode levelNode;
+            if (!levelNodes.TryGetValue(element.LevelId.IntegerValue, out levelNode))
+            {
+                levelNode = levelNodes[-1];
+            }
+            levelNode.children.Add(new TreeNode(element.Id.IntegerValue, element.Name));
+        }
+
+        /// <summary>
         /// 存储化层级树
         /// </summary>
         /// <param name="fileDir"></param>
