@@ -1,4 +1,4 @@
-// 替身：宿主程序 Revit 的 CustomExporter 与 IExportContext 的各个节点；按 Revit 的次序遍历替身文档的视图并回调导出上下文。
+// Stand-in (替身) for the host program Revit, not Revit itself: 宿主程序 Revit 的 CustomExporter 与 IExportContext 的各个节点；按 Revit 的次序遍历替身文档的视图并回调导出上下文。
 using System;
 using System.Collections.Generic;
 using System.Linq;

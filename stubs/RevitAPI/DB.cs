@@ -1,4 +1,4 @@
-// 替身：宿主程序 Revit 的 Autodesk.Revit.DB（元素、文档、几何、单位），只含插件调用的成员；Revit 本身不在此处，也不重建。
+// Stand-in (替身) for the host program Revit, not Revit itself: 宿主程序 Revit 的 Autodesk.Revit.DB（元素、文档、几何、单位），只含插件调用的成员；Revit 本身不在此处，也不重建。
 using System;
 using System.Collections;
 using System.Collections.Generic;

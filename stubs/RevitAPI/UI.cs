@@ -1,4 +1,4 @@
-// 替身：宿主程序 Revit 的 Autodesk.Revit.UI、ApplicationServices 与 Attributes，只含插件调用的成员；由宿主（示例、测试）创建并调用外部命令。
+// Stand-in (替身) for the host program Revit, not Revit itself: 宿主程序 Revit 的 Autodesk.Revit.UI、ApplicationServices 与 Attributes，只含插件调用的成员；由宿主（示例、测试）创建并调用外部命令。
 using System;
 using Autodesk.Revit.DB;
 

@@ -1,4 +1,4 @@
-// 替身：宿主程序 Revit 的 Autodesk.Revit.DB.Visual（外观资源及其属性），只含插件调用的成员。
+// Stand-in (替身) for the host program Revit, not Revit itself: 宿主程序 Revit 的 Autodesk.Revit.DB.Visual（外观资源及其属性），只含插件调用的成员。
 using System.Collections.Generic;
 using System.Linq;
 
