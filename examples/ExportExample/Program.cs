@@ -45,11 +45,7 @@ namespace ExportExample
         {
             modelPath = Path.GetFullPath(modelPath);
             JObject model = JObject.Parse(File.ReadAllText(modelPath));
-            string library = Path.Combine(Path.GetDirectoryName(modelPath), (string)model["textureLibrary"]);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1"))
-            {
-                key.SetValue("LibraryPaths", library);
-            }
+            SetTextureLibrary(Path.Combine(Path.GetDirectoryName(modelPath), (string)model["textureLibrary"]));
 
             Application app = new Application();
             foreach (JObject asset in model["library"])
@@ -95,6 +91,17 @@ namespace ExportExample
                 ReadMeshes(e, element);
             }
             return new UIApplication(app) { ActiveUIDocument = new UIDocument(document) };
+        }
+
+        /// <summary>
+        /// 像安装程序那样在注册表里记下贴图库目录
+        /// </summary>
+        public static void SetTextureLibrary(string folder)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1"))
+            {
+                key.SetValue("LibraryPaths", folder);
+            }
         }
 
         private static void ReadMeshes(JObject owner, Element element)

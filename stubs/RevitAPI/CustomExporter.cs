@@ -212,7 +212,7 @@ namespace Autodesk.Revit.DB
         // 视图里可见的元素：有自身网格的、族实例和链接（族类型自身不放置）
         private void ExportElements(Document doc)
         {
-            foreach (Element element in doc.elements.ToList())
+            foreach (Element element in doc.elements)
             {
                 if (!(element is FamilyInstance || element is RevitLinkInstance || (!(element is FamilySymbol) && element.Meshes.Count > 0)))
                 {

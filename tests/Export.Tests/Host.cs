@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
 using Export.Command;
 using Export.ReuseShape;
-using Microsoft.Win32;
+using ExportExample;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Application = Autodesk.Revit.ApplicationServices.Application;
@@ -33,10 +33,7 @@ namespace Export.Tests
         public static Document NewDocument()
         {
             string dir = NewDir();
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1"))
-            {
-                key.SetValue("LibraryPaths", Path.Combine(dir, "textures"));
-            }
+            Program.SetTextureLibrary(Path.Combine(dir, "textures"));
             Document document = new Document(Path.Combine(dir, "Test.rvt"));
             document.ActiveView = new View3D(document, 1);
             return document;
