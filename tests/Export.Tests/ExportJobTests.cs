@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ExportExample;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using Application = Autodesk.Revit.ApplicationServices.Application;
@@ -41,9 +42,10 @@ namespace Export.Tests
             Assert.Equal(new[] { 0, -1.0, 0 }, wall["faces"][0]["normals"].Take(3).Select(v => (double)v));
             Assert.Equal(18.5806, (double)wall["area"]);
             Assert.Equal(2.8317, (double)wall["volumev"]);
-            // 植物是 RPC：取族的原始网格，缺省绿色材质
+            // 植物是 RPC：取族的原始网格（两片各为一面），缺省绿色材质
             JToken tree = bim["shapes"][(int)products[5]["shapeInstance"][0]["meshId"]];
             Assert.False((bool)tree["project"]);
+            Assert.Equal(2, tree["faces"].Count());
             Assert.Equal(-100, (int)tree["faces"][0]["materialId"]);
             Assert.Equal(new[] { -3.048, -3.048, -0.3048 }, new[] { "x", "y", "z" }.Select(k => (double)bim["region"]["min"][k]));
             Assert.Equal(new[] { 12.192, 9.144, 5.1816 }, new[] { "x", "y", "z" }.Select(k => (double)bim["region"]["max"][k]));
@@ -61,6 +63,25 @@ namespace Export.Tests
             Assert.Equal(new[] { 1003, 1007 }, levels["694"]["children"].Select(c => (int)c["id"]));
             Assert.Equal("其他", (string)levels["-1"]["name"]);
             Assert.Equal(new[] { 1008 }, levels["-1"]["children"].Select(c => (int)c["id"]));
+        }
+
+        [Fact]
+        public void ExportGoesOnWithoutTheTextureLibrary()
+        {
+            string dir = Host.NewDir();
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "model", "SampleHouse.json"), Path.Combine(dir, "SampleHouse.json"));
+            UIApplication uiApp = Program.Open(Path.Combine(dir, "SampleHouse.json"));
+            string message = "";
+            string key = "SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1";
+            // 先是注册表里没有 LibraryPaths 值，再是连注册表项也没有
+            Registry.LocalMachine.OpenSubKey(key, true).DeleteValue("LibraryPaths");
+            Assert.Equal(Result.Succeeded, Program.Run(uiApp, ref message));
+            Registry.LocalMachine.DeleteSubKeyTree(key);
+            Assert.Equal(Result.Succeeded, Program.Run(uiApp, ref message));
+
+            JToken cherry = Host.ReadJson(Path.Combine(dir, "SampleHouse", "material.json"))[5];
+            Assert.Equal("1/Mats/cherry.png", (string)cherry["texture"]["texture"]);
+            Assert.False((bool)cherry["exist"]);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace Export.Tests
         private readonly Document document = Host.NewDocument();
 
         /// <summary>
-        /// 材质颜色 (128, 64, 32)、透明度 25，外观资源为 appearance
+        /// 材质颜色 (255, 102, 51)、透明度 25，外观资源为 appearance
         /// </summary>
         private ElementId AddMaterial(int id, Asset appearance)
         {
@@ -20,7 +20,7 @@ namespace Export.Tests
             {
                 new AppearanceAssetElement(document, id + 100, appearance);
             }
-            new Material(document, id) { Color = new Color(128, 64, 32), Transparency = 25, AppearanceAssetId = new ElementId(appearance == null ? -1 : id + 100) };
+            new Material(document, id) { Color = new Color(255, 102, 51), Transparency = 25, AppearanceAssetId = new ElementId(appearance == null ? -1 : id + 100) };
             return new ElementId(id);
         }
 
@@ -59,14 +59,14 @@ namespace Export.Tests
             new Material(document, 505);
             MaterialManager materials = Host.NewContext(document).materialManager;
 
-            Assert.Equal(new[] { 0.5, 0.25, 0.125, 0.75 }, Rgba(materials.GetRvtMaterial(null, plain).color));
+            Assert.Equal(new[] { 1, 0.4, 0.2, 0.75 }, Rgba(materials.GetRvtMaterial(null, plain).color));
             RvtMaterial diffuse = materials.GetRvtMaterial(null, generic);
             Assert.Equal("generic", diffuse.type);
             Assert.Equal(new[] { 0.1, 0.2, 0.3, 1 }, Rgba(diffuse.color));
             Assert.Equal(new[] { 0.4, 0.5, 0.6, 0.15 }, Rgba(materials.GetRvtMaterial(null, glass).color));
             RvtMaterial untinted = materials.GetRvtMaterial(null, wood);
             Assert.Equal("hardwood", untinted.type);
-            Assert.Equal(new[] { 0.5, 0.25, 0.125, 0.75 }, Rgba(untinted.color));
+            Assert.Equal(new[] { 1, 0.4, 0.2, 0.75 }, Rgba(untinted.color));
             Assert.Equal(new[] { 0.98, 0.92, 0.74, 1 }, Rgba(materials.GetRvtMaterial(null, new ElementId(505)).color));
         }
 

@@ -182,7 +182,7 @@ namespace Export.Command
             if (color != null)
             {
                 double t = material.Transparency / 100.0;
-                rvtMaterial.color = new RvtColor((double)color.Red / 256.0, (double)color.Green / 256.0, (double)color.Blue / 256.0, 1 - t);
+                rvtMaterial.color = new RvtColor((double)color.Red / 255.0, (double)color.Green / 255.0, (double)color.Blue / 255.0, 1 - t);
             }
             else
             {
@@ -217,9 +217,9 @@ namespace Export.Command
         {
             RegistryKey registryKey = Registry.LocalMachine;
             RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1");
-            this.context.rvtBim.textureFolder = registryKey2.GetValue("LibraryPaths").ToString();
+            this.context.rvtBim.textureFolder = registryKey2?.GetValue("LibraryPaths")?.ToString();
             registryKey.Close();
-            registryKey2.Close();
+            registryKey2?.Close();
         }
         
         private void FindTextureAsset(AssetProperty ap,ref RvtMaterial rvtMaterial)

@@ -340,7 +340,7 @@ namespace Export.Command
 			// 群组中包含关联的需要特殊处理
 			if (this.CurrentTransform != null)
 			{
-				this.CurrentTransform.Multiply(node.GetTransform());
+				this.CurrentTransform = this.CurrentTransform.Multiply(node.GetTransform());
 			}
 			return RenderNodeAction.Skip;
 		}

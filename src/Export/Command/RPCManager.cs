@@ -35,7 +35,6 @@ namespace Export.Command
                 return;
             }
             RvtShapeInstance shapeInstance =  new RvtShapeInstance();
-            product.shapeInstance.Add(shapeInstance);
             context.productManager.SetTransform(shapeInstance, transform);
             RvtShape rvtShape = null;
             foreach (GeometryObject geoObject in geometryElement)
@@ -43,7 +42,15 @@ namespace Export.Command
                 if (geoObject is Mesh)
                 {
                     Mesh mesh = geoObject as Mesh;
-                    rvtShape = ExportMesh(element, mesh, transform);
+                    RvtShape meshShape = ExportMesh(element, mesh, transform);
+                    if (rvtShape == null)
+                    {
+                        rvtShape = meshShape;
+                    }
+                    else if (meshShape != null)
+                    {
+                        rvtShape.faces.AddRange(meshShape.faces);
+                    }
                 }
             }
             if (rvtShape == null)
@@ -51,6 +58,7 @@ namespace Export.Command
                 return;
             }
             // 添加实例形体
+            product.shapeInstance.Add(shapeInstance);
             Tuple<int, bool> result = context.rvtBim.AddShape(rvtShape, product.catId);
             shapeInstance.meshId = result.Item1;
         }

@@ -77,7 +77,7 @@ namespace Export.Command
         {
             rvtBim.materials.ForEach(mat =>
             {
-                if (mat.texture != null && mat.texture.texture != null)
+                if (mat.texture != null && mat.texture.texture != null && rvtBim.textureFolder != null)
                 {
                     string fileName = mat.texture.texture;
                     string path = Path.Combine(rvtBim.textureFolder, fileName.Replace("/", "\\"));
