@@ -511,28 +511,33 @@ namespace Export
                     string[] strList = row[i].ToString().Split(delimiterChars);
                     double dResult = 0;
                     string dValue = "";
+                    bool bParsed = false;
                     if (strList.Length > 2)
                     {
-                        double.TryParse(strList[2], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
+                        bParsed = double.TryParse(strList[2], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
                         dValue = strList[2];
                     }
                     else if (strList.Length > 1)
                     {
-                        double.TryParse(strList[1], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
+                        bParsed = double.TryParse(strList[1], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
                         dValue = strList[1];
                     }
                     else if (strList.Length==1)
                     {
-                        double.TryParse(strList[0], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
+                        bParsed = double.TryParse(strList[0], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
                         dValue = strList[0];
                     }
                     if (string.IsNullOrEmpty(dValue))
                     {
                         WriteValue(strRowType, rowCount, i + 2, DBNull.Value);
                     }
-                    else
+                    else if (bParsed)
                     {
                         WriteValue(strRowType, rowCount, i + 2, dResult);
+                    }
+                    else
+                    {
+                        WriteValue("System.String", rowCount, i + 2, dValue);
                     }
                 }
             }
@@ -922,7 +927,8 @@ namespace Export
                     for (int col = 1; col < 2; col++)//Only export the second column.
                     {
                         if (!DBNull.Value.Equals(mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col]) &&
-                           double.TryParse((string)mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col], out nRawValue))
+                           (double.TryParse((string)mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col], out nRawValue) ||
+                            (string)mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col] == Utilities.Properties.Resources.strOverload))
                         {
                             //Write the Data
                             colCnt++;
@@ -934,6 +940,10 @@ namespace Export
                             if (double.TryParse((string)mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col], out nRawValue))
                             {
                                 WriteValue("System.Double", rowCount, colCnt, nRawValue);
+                            }
+                            else
+                            {
+                                WriteValue("System.String", rowCount, colCnt, mainData.DataSets[0].Tables[stage].Rows[row].ItemArray[col]);
                             }
                         }
                     }
@@ -981,6 +991,10 @@ namespace Export
                         WriteValue(C1ExcelFile.ValueTypes.xlsnumber, row, col, Convert.ToDouble(value, Constants.OSCultureInfo));
                         break;
                 }
+            }
+            catch (FormatException)
+            {
+                WriteValue(C1ExcelFile.ValueTypes.xlsText, row, col, value);
             }
             catch (Exception e)
             {
@@ -1071,10 +1085,10 @@ namespace Export
         {
             int wsRow = 0;
 
-            //Row 32768 => 65536 (-32768)
+            //Rows above 32767 are valid sheet rows too
             if (row > 32767)
             {
-                wsRow = row - 65536;
+                wsRow = row - 1;
             }
             else
             {

@@ -17,9 +17,11 @@ namespace Export
       DataTable dt = new DataTable();
 
       dt = XLS2DataTable(book.Sheets[0]);
-      ImportForm objImport = new ImportForm(dt);
-      objImport.ShowDialog();
-      nSelectedColumn = objImport.SelectedColumn;
+      using (ImportForm objImport = new ImportForm(dt))
+      {
+        objImport.ShowDialog();
+        nSelectedColumn = objImport.SelectedColumn;
+      }
       return dt;
     }
 

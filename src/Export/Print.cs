@@ -124,7 +124,7 @@ namespace Export
       + @"on c.Fictypeid = d.Fictypeid left join t_orderbillentry e on b.finterid = e.finterid and "
       + @"b.fentryid = e.fentryid left join t_user f on a.[fuser] = f.fuserid where a.[fid] in "
       + @"(SELECT  [fxmdid] FROM [t_billentry] where [fbillid] = @fbillid)";
-                System.IO.File.AppendAllText(@"c:\er.txt","\r\n"+sql);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "er.txt"), sql);
                 DataTable dt = DbHelperSQL.Query(sql, new SqlParameter("@fbillid", _ids)).Tables[0];
                 FillRecordToReport(sub, dt);
             }
