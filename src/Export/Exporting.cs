@@ -727,7 +727,7 @@ namespace Export
 
 				for (int i=0; i<jsCalls.Count; i++)
 				{
-					retStr += "\n<link rel=\"stylesheet\" type=\"text/css\" href=\"resources/" + jsCalls[i].Attributes["name"].Value + "\"></script>";
+					retStr += "\n<link rel=\"stylesheet\" type=\"text/css\" href=\"resources/" + jsCalls[i].Attributes["name"].Value + "\" />";
 				}
 
 				return retStr;

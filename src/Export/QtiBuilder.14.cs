@@ -70,7 +70,7 @@ namespace Export
                             texts.Add(extraBody);
                             answers.Add(extraBody);
                             feedbackIds.Add(RenderChildren(feedbackNodes.Item(j)));
-                            scores.Add(feedbackNodes.Item(j).SelectSingleNode("response_lid").Value);
+                            scores.Add(feedbackNodes.Item(j).SelectSingleNode("response_lid").InnerText);
                             responses.Add(GetResponseValue(feedbackNodes.Item(j), SeenIdentifiers));
                             answerCount++;
                             break;
@@ -85,21 +85,21 @@ namespace Export
             catch (Exception e2) { }
             if (maxChoices > answerCount)
                 maxChoices = answerCount;
-            string itemBody = "<item  title=\"" + itemName + "\" identifier=\"" + "RES_A_" + "\" maxattempts=\"0\">" + "<itemBody>" + "<p>";
+            string itemBody = "<item  title=\"" + itemName + "\" identifier=\"" + "RES_A_" + "\" maxattempts=\"0\">" + "<qti-item-body>" + "<p>";
             string responseDeclaration = "";
-            string feedbackDeclaration = "<responseDeclaration identifier=\"RESPONSE_" + itemName + "\" cardinality=\"" + "{0}" + "\" baseType=\"identifier\">" + "<correctResponse>";
+            string feedbackDeclaration = "<qti-response-declaration identifier=\"RESPONSE_" + itemName + "\" cardinality=\"" + (maxChoices == 1 ? "single" : "multiple") + "\" base-type=\"identifier\">" + "<qti-correct-response>";
             string conditionItems = "";
             string cardinality = "";
             if (maxChoices == 1)
             {
-                cardinality = "multiple";
+                cardinality = "single";
                 itemBody += "<qti-choice-interaction  response-identifier=\"RESPONSE_" + "\" shuffle=\"true\" max-choices=\"1\">";
                 responseDeclaration = "<qti-response-declaration identifier=\"RESPONSE_" + itemName + "\" cardinality=\"single\" base-type=\"identifier\">";
                 responseDeclaration += "<qti-correct-response>";
             }
             else
             {
-                cardinality = "single";
+                cardinality = "multiple";
                 itemBody += "<qti-choice-interaction response-identifier=\"RESPONSE_" + "\" shuffle=\"true\" max-choices=\"" + maxChoices + "\">";
                 responseDeclaration = "<qti-response-declaration identifier=\"RESPONSE_" + itemName + "\" cardinality=\"multiple\" base-type=\"identifier\">";
                 if (EscapeValues)
@@ -127,7 +127,7 @@ namespace Export
                 itemBody = itemBody + "<qti-simple-choice identifier=\"" + (char)('a' + (int)order[k]) + Strings.GetString(50160) + score + "\">" + answers[order[k]] + "</qti-simple-choice>";
                 responseDeclaration = responseDeclaration + "<qti-value>" + (char)('a' + (int)order[k]) + "\">" + choices[order[k]] + "</qti-value>";
                 string outcomeValue = "", extraTag = "", feedbackTag = "";
-                conditionItems = conditionItems + (char)('a' + k) + "\">" + texts[order[k]] + "</qti-value><score>" + score + "</score></choice>";
+                conditionItems = conditionItems + (char)('a' + (int)order[k]) + "\">" + texts[order[k]] + "</qti-value><score>" + score + "</score></choice>";
                 string scoreMarkup = "";
                 if (showScore)
                     scoreMarkup = "<show_score valor=\"" + score + "\" formato=\"" + scoreFormat + "\"/>";
@@ -141,7 +141,7 @@ namespace Export
                 else
                 {
                     outcomeValue = "<qti-modal-feedback identifier=\"" + "\" outcome-identifier=\"FEEDBACK\" show-hide=\"show\">";
-                    extraTag = "</qti-model-feedback>";
+                    extraTag = "</qti-modal-feedback>";
                     feedbackTag = "\t<qti-error>";
                     feedbackDeclaration += "\t<qti-modal-feedback identifier=\"" + feedbackIds[order[k]] + Strings.GetString(55298) + score + Strings.GetString(1748) + scoreLabel + "\" outcome-identifier=\"FEEDBACK\" show-hide=\"show\">";
                 }
@@ -154,9 +154,9 @@ namespace Export
             }
             itemBody += "</qti-choice-interaction>";
             String emptyBlock = "";
-            itemBody += "</qti-item-body>";
-            responseDeclaration += "</qti-correct-response>" ;
-            feedbackDeclaration = feedbackDeclaration + "</qti-response-declaration>";
+            itemBody += "</p></qti-item-body>";
+            responseDeclaration += "</qti-correct-response></qti-response-declaration>" ;
+            feedbackDeclaration = feedbackDeclaration + "</qti-correct-response></qti-response-declaration>";
             string responsePairs = "";
             string processingRules = "";
             bool hideAnswer = !GetSetting(settingsNode, 496, false, "false", 0).ToLower().Equals("true");
@@ -184,7 +184,7 @@ namespace Export
                     processingRules = processingRules + "<itemProcessing:failureRule item=\"" + "." + "\" condition=\"notEqual\">";
                 else
                     processingRules = processingRules + "<itemProcessing:failureRule itemId=\"" + "\" response=\"RESPONSE_" + "\" testValue =\"" + "\">";
-                processingRules = processingRules + "</qti-failure-rule>";
+                processingRules = processingRules + "</itemProcessing:failureRule>";
                 processingRules = processingRules + "<QTIv2LearningItemProcessing:successRule itemId=\"" + "\" response=\"RESPONSE_" + itemName + "\" testValue=\"" + (char)('a' + (int)order[w]) + "\">";
                 processingRules = processingRules + Strings.GetString(55946) + itemId + Strings.GetString(53286) + scoreValue + Strings.GetString(48526) + responses[order[w]] + "</QTIv2LearningItemProcessing:successRule>";
                 try
@@ -243,7 +243,7 @@ namespace Export
             {
                 String cellText = (string)scores[order[n]];
                 cellText = cellText.Replace(".", Strings.GetString(7968));
-                sortedScores[n] = double.Parse(cellText);
+                double.TryParse(cellText, out sortedScores[n]);
             }
             if (sortedScores.Length > 0)
             {

@@ -257,7 +257,7 @@ namespace Export
 
             for (int i = 0; i < variants; i++)
             {
-                int random = rand.Next(originalMc.Count);
+                int random = rand.Next(originalMc.Count + 1);
                 originalMc.Insert(random, GetDeclarationEntry(node, variableDocument, declarationKey, StringTable.GetString(7334), i * 2, encodeValues));
                 adefs.Insert(random, (char)(97 + i));
                 mc.Add(GetDeclarationEntry(node, variableDocument, declarationKey, StringTable.GetString(7334), i * 2, encodeValues));

@@ -76,7 +76,7 @@ namespace Export
                     int count = 0;
                     // The same setting is read at index 0 as an on/off flag and at index 1 as the
                     // count. When the flag is off, count stays 0. When the count text is not
-                    // numeric, int.Parse throws and the catch below leaves both markups empty.
+                    // numeric, int.Parse throws and the catch below passes the error on.
                     bool hasCount = this.Ga6Ik0yetg(optionsNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
                     if (hasCount)
                     {
@@ -167,13 +167,13 @@ namespace Export
                     this.EscapeAttribute(parameters),
                     StringTable.StringTable.dRxfdpXGkd(67412)
                 });
-                // A missing child element throws here, and the catch keeps the header markup
-                // already built without any choices.
+                // A missing child element throws here, and the catch passes the error on
+                // instead of exporting the item without any choices.
                 XmlNodeList childNodes = node.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(1802)).ChildNodes;
                 for (int i = 0; i < childNodes.Count; i++)
                 {
-                    // Each child must have this attribute, or reading .Value throws and choice
-                    // processing ends at that child.
+                    // Each child must have this attribute, or reading .Value throws and the
+                    // export of this item fails.
                     string childType = childNodes.Item(i).Attributes[StringTable.StringTable.dRxfdpXGkd(1816)].Value;
                     if (childType != null && childType == StringTable.StringTable.dRxfdpXGkd(8836))
                     {
@@ -207,9 +207,9 @@ namespace Export
             }
             catch (Exception)
             {
+                throw;
             }
-            // linkHtml is built outside the try, so it gets whatever linkMarkup holds, which may
-            // be empty after a failure.
+            // linkHtml is built outside the try, from the linkMarkup completed inside it.
             string linkHtml = this.BuildLinkMarkup(node, optionsNode, itemId + StringTable.StringTable.dRxfdpXGkd(67658), StringTable.StringTable.dRxfdpXGkd(2092), linkMarkup);
             string anchor = StringTable.StringTable.dRxfdpXGkd(51632) + itemId + StringTable.StringTable.dRxfdpXGkd(67686);
             string titleMarkup = string.Concat(new string[]

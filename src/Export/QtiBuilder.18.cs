@@ -213,10 +213,10 @@ namespace Export
 
 
             string template = "<xsl:template name=\"" + elementName + "\">" +
-                "<xsl:apply-templates select=\"" + elementName + "\">" +
+                "<xsl:apply-templates select=\"" + elementName + "\"/>" +
                 content +
                 (childPath == "" ? "" : "<xsl:for-each select=\"" + childPath + "\">" + "<xsl:apply-templates select=\".\"/>" + "</xsl:for-each>") +
-                "</xsl:apply-templates></xsl:template>";
+                "</xsl:template>";
 
             hasPendingItems = false;
             return template;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security;
 using System.Xml;
 using System.Windows.Forms;
 using Utility.XMLHelper;
@@ -21,18 +22,18 @@ namespace Export {
                 string hasTitle = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 0);
                 if (hasTitle.ToLower().Equals("true"))
                 {
-                    package.WriteLine("            <imsmd:title>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</imsmd:title>");
-                    package.WriteLine("                    <imsmd:string>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</imsmd:string>");
-                    package.WriteLine("            <title>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</title>");
-                    package.WriteLine("                <langstring>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</langstring>");
-                    package.WriteLine("            <ims_title>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</ims_title>");
-                    package.WriteLine("            <display_title>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1) + "</display_title>");
+                    package.WriteLine("            <imsmd:title>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</imsmd:title>");
+                    package.WriteLine("                    <imsmd:string>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</imsmd:string>");
+                    package.WriteLine("            <title>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</title>");
+                    package.WriteLine("                <langstring>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</langstring>");
+                    package.WriteLine("            <ims_title>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</ims_title>");
+                    package.WriteLine("            <display_title>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.title.text, false, string.Empty, 1)) + "</display_title>");
                 }
                 
                 string hasDescription = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.description.text, false, string.Empty, 0);
                 if (hasDescription.ToLower().Equals("true"))
                 {
-                    package.WriteLine("                <langstring>" + GetSingleValue(presentation, DataModelNodeValues.manifest.ims.description.text, false, string.Empty, 1) + "</langstring>");
+                    package.WriteLine("                <langstring>" + SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.description.text, false, string.Empty, 1)) + "</langstring>");
                 }
 
                 try
@@ -53,7 +54,7 @@ namespace Export {
                     string keyword = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.keyword.text, false, string.Empty, 0);
                     if (keyword.ToLower().Equals("true"))
                     {
-                        string words = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.keyword.text, false, string.Empty, 1);
+                        string words = SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.keyword.text, false, string.Empty, 1));
                         package.WriteLine("             <keyword>" + words + "</keyword>");
                         package.WriteLine("             <imsmd:keyword>" + words + "</imsmd:keyword>");
                         package.WriteLine("             <keywordstring>" + words + "</keywordstring>");
@@ -77,12 +78,13 @@ namespace Export {
                     string additionalinformation = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.expectedDuration.additionalinformation, false, string.Empty, 0);
                     if (additionalinformation.ToLower().Equals("true"))
                     {
-                        string add = GetSingleValue(presentation, DataModelNodeValues.manifest.ims.expectedDuration.additionalinformation, false, string.Empty, 1);
+                        string add = SecurityElement.Escape(GetSingleValue(presentation, DataModelNodeValues.manifest.ims.expectedDuration.additionalinformation, false, string.Empty, 1));
                         package.WriteLine("             <additionalinformation>" + add + "</additionalinformation>");
                     }
                 }
                 catch(Exception eeeee) {}
 
+                package.WriteLine("    <presentation>");
                 try
                 {
                     package.WriteLine("                <ProtectHTML>" + GetSingleValue(presentation, DataModelNodeValues.ProtectHTML, false, string.Empty, 0) + "</ProtectHTML>");
@@ -169,7 +171,7 @@ namespace Export {
                     string manifestauthor = GetSingleValue(presentation, DataModelNodeValues.manifest.author, false, string.Empty, 0);
                     if (manifestauthor.ToLower().Equals("true"))
                     {
-                        webpageCopywrite = GetSingleValue(presentation, DataModelNodeValues.manifest.author, false, string.Empty, 1);
+                        author = GetSingleValue(presentation, DataModelNodeValues.manifest.author, false, string.Empty, 1);
                     }
                 }
                 catch (Exception e) {}
@@ -179,22 +181,24 @@ namespace Export {
                     string manifestcopyright = GetSingleValue(presentation, DataModelNodeValues.manifest.copyright, false, string.Empty, 0);
                     if (manifestcopyright.ToLower().Equals("true"))
                     {
-                        author = GetSingleValue(presentation, DataModelNodeValues.manifest.copyright, false, string.Empty, 1);
+                        webpageCopywrite = GetSingleValue(presentation, DataModelNodeValues.manifest.copyright, false, string.Empty, 1);
                     }
                 }
                 catch (Exception e) {}
 
-                package.WriteLine("    <ims_qtiasiv1p2p1:author_data author=\"author\">");
+                author = SecurityElement.Escape(author);
+                webpageCopywrite = SecurityElement.Escape(webpageCopywrite);
+                package.WriteLine("    <ims_qtiasiv1p2p1:author_data author=\"" + author + "\">");
                 package.WriteLine("        <organization name=\"" + webpageCopywrite + "\" />");
                 package.WriteLine("        <organization display_name=\"" + webpageCopywrite + "\" />");
                 package.WriteLine("        <organization text=\"" + webpageCopywrite + "\" />");
-                package.WriteLine("    </presentation>");
+                package.WriteLine("    </ims_qtiasiv1p2p1:author_data>");
                 package.WriteLine("    <ims_qtiasiv1p2p1:publication>");
                 package.WriteLine("        <organization name=\"" + author + "\" />");
                 package.WriteLine("        <organization display_name=\"" + author + "\" />");
                 package.WriteLine("        <organization text=\"" + author + "\" />");
-                package.WriteLine("    </presentation>");
-                package.WriteLine("  </ims_qtiasiv1p2p1:author_data>");
+                package.WriteLine("    </ims_qtiasiv1p2p1:publication>");
+                package.WriteLine("</manifest>");
                 package.Close();
             }
         }
