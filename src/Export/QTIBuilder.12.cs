@@ -277,7 +277,7 @@ namespace Export
                        StringTable.Get(9582);
                 }
             }
-            if (value.Length > 61)
+            if (value.Length > 60)
             {
                 value = value.Substring(0, 60);
             }

@@ -44,7 +44,7 @@ namespace Export {
                 try {
                     XmlNodeList tabViews = root.SelectSingleNode(StringTable.Get(41272)).ChildNodes;
                     for (int i = 0; i < tabViews.Count; i++) {
-                        string tabType = tabViews.Item(i).Attributes[StringTable.Get(1816)].Value;
+                        string tabType = tabViews.Item(i).Attributes?[StringTable.Get(1816)]?.Value;
                         if (tabType == StringTable.Get(19010)) {
                             string markup = RenderNodeBody(tabViews.Item(i));
                             ansLeftText += markup;
@@ -97,6 +97,7 @@ namespace Export {
             }
             if (ansLeftText2.Length > 0) {
                 tabCaptions = tabCaptions + StringTable.Get(43246) + ansLeftText2 + StringTable.Get(9582);
+                captionScript = captionScript + StringTable.Get(43218) + EscapeScriptText(ansLeftText2) + StringTable.Get(43240) + NextScriptId() + StringTable.Get(9582);
             }
 
             if (IsBulkFormat) {

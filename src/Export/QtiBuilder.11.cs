@@ -97,6 +97,10 @@ namespace Export
 					bulkMarkup += StringTable.StringTable.dRxfdpXGkd(43852) + commentIndex + StringTable.StringTable.dRxfdpXGkd(1748) + number + StringTable.StringTable.dRxfdpXGkd(1748) + feedbackIndex + StringTable.StringTable.dRxfdpXGkd(1748) + order + StringTable.StringTable.dRxfdpXGkd(43920);
 				}
 			}
+			if (hasMedia && !silentMode && mediaMarkup.Length == 0)
+			{
+				styleValue = StringTable.StringTable.dRxfdpXGkd(44144);
+			}
 			markup += StringTable.StringTable.dRxfdpXGkd(43950) + styleValue + StringTable.StringTable.dRxfdpXGkd(16856);
 			if (!shuffle || hasFeedback)
 			{
@@ -107,7 +111,6 @@ namespace Export
 			{
 				string caption = nQuIoQhZ2C(settingsNode, 600, false, encodeValues);
 				string playerValue = StringTable.StringTable.dRxfdpXGkd(44096);
-				styleValue = StringTable.StringTable.dRxfdpXGkd(44144);
 				if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(15108)))
 				{
 					mediaBlock += StringTable.StringTable.dRxfdpXGkd(44198) + EscapeAttribute(mediaFile) + StringTable.StringTable.dRxfdpXGkd(14930) + mediaSize + StringTable.StringTable.dRxfdpXGkd(44390);
@@ -168,7 +171,7 @@ namespace Export
 			System.Xml.XmlNodeList children = itemNode.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(1802)).ChildNodes;
 			for (int i = 0; i < children.Count; i++)
 			{
-				string kind = children.Item(i).Attributes[StringTable.StringTable.dRxfdpXGkd(1816)].Value;
+				string kind = children.Item(i).Attributes?[StringTable.StringTable.dRxfdpXGkd(1816)]?.Value;
 				if (kind == StringTable.StringTable.dRxfdpXGkd(19010))
 				{
 					if (IsBulkFormat)

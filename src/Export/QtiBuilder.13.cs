@@ -54,7 +54,7 @@ namespace Export
 				XmlNodeList hints = qNode.SelectSingleNode(StringTable.Get(1802)).ChildNodes;
 				for (int j = 0; j < hints.Count; j++)
 				{
-					string hintType = hints.Item(j).Attributes[StringTable.Get(1816)].Value;
+					string hintType = hints.Item(j).Attributes?[StringTable.Get(1816)]?.Value;
 					if (hintType != null && hintType == StringTable.Get(8836))
 					{
 						ArrayList choiceset = new ArrayList(12);
@@ -129,13 +129,13 @@ namespace Export
 				string markOn = "";
 				string markOff = "";
 				double score = 10d;
-				try { score = double.Parse(ReadNumericValue(qNode, hdr)); }
+				try { score = double.Parse(ReadNumericValue(qNode, hdr), System.Globalization.CultureInfo.InvariantCulture); }
 				catch (System.Exception) { }
 				string headerText = GetHeaderText(hdr, 381, false, encodeValues);
 				bool textEntryInt = false;
 				if ((bool) c[2])
 				{
-					corresp += StringTable.Get(50026) + c[0] + StringTable.Get(50160) + score + StringTable.Get(16856) + c[3] + StringTable.Get(50184);
+					corresp += StringTable.Get(50026) + c[0] + StringTable.Get(50160) + score.ToString(System.Globalization.CultureInfo.InvariantCulture) + StringTable.Get(16856) + c[3] + StringTable.Get(50184);
 					textEntryInt = true;
 					mark = StringTable.Get(50222);
 					markOn = StringTable.Get(50430);
@@ -233,9 +233,9 @@ namespace Export
 					scoring += StringTable.Get(53144);
 					scoring += StringTable.Get(53068) + qtntag + StringTable.Get(51522) + c[0] + StringTable.Get(53114);
 					double points = 10d;
-					try { points = double.Parse(ReadNumericValue(qNode, hdr)); }
+					try { points = double.Parse(ReadNumericValue(qNode, hdr), System.Globalization.CultureInfo.InvariantCulture); }
 					catch (System.Exception) { }
-					scoring += StringTable.Get(53214) + qnum + StringTable.Get(53286) + points / numcor + StringTable.Get(53320);
+					scoring += StringTable.Get(53214) + qnum + StringTable.Get(53286) + (points / numcor).ToString(System.Globalization.CultureInfo.InvariantCulture) + StringTable.Get(53320);
 					if (includeWritingSpace && !EscapeValues)
 					{
 						scoring += StringTable.Get(53346) + c[0] + StringTable.Get(19268);

@@ -78,7 +78,9 @@ namespace Export {
 				string scase = "<p>个</p>";
 				int start = strResult.IndexOf(String.Format("<h1 class=\"caseTitle\">{0}", scase));
 				int end = strResult.IndexOf(String.Format("{0}</h1>", scase));
-				strResult = strResult.Substring(0, start) + strResult.Substring((end+scase.Length+3));
+				if(start != -1 && end != -1) {
+					strResult = strResult.Substring(0, start) + strResult.Substring((end+scase.Length+5));
+				}
 			}
 			XmlNode rose = this.xmlDocument.DocumentElement.SelectSingleNode("//tns:Metadata");
 			string nodeID = node.Attributes["NodeId"].Value;

@@ -353,7 +353,7 @@ namespace Export
                 int c = inputChars[i];
                 if (c > 64 && c < 91)
                     str = str + (char)(c + 32);
-                else if (c > 47 && c < 58 || c > 93 && c < 123 || c == '-')
+                else if (c > 47 && c < 58 || c > 96 && c < 123 || c == '-')
                     str = str + inputChars[i];
             }
 
@@ -435,8 +435,12 @@ namespace Export
                         string strTest	  = strSplit[1];
                         string strOper	  = strSplit[2];
                         XmlNode nDefault = this.xmlDocument.DocumentElement.SelectSingleNode(string.Format(Strings.dRxfdpXGkd(10680), strTest));
-                        strTest = DynamicContent.GetDefaultName(nDefault, refNode, this.namespaceManager);
-                        strTest = EscapeString(DynamicContent.GetScoreName(strTest, nDefault.Attributes[Strings.dRxfdpXGkd(6952)].Value));
+                        strTest = null;
+                        if(nDefault != null)
+                        {
+                            strTest = DynamicContent.GetDefaultName(nDefault, refNode, this.namespaceManager);
+                            strTest = EscapeString(DynamicContent.GetScoreName(strTest, nDefault.Attributes[Strings.dRxfdpXGkd(6952)].Value));
+                        }
                         if(strTest == null)
                             strTest = Shared.Constants.referenceNotAvailable;
 

@@ -306,7 +306,7 @@ namespace Export
                 {
                 }
 
-                if (showResultLink || showScore || hasMedia || includeFirstOption || includeSecondOption || includeThirdOption || includeFourthOption)
+                if (showResultLink || showScore || hasMedia || includeFirstOption || includeSecondOption || includeThirdOption || includeFourthOption || includeFifthOption)
                 {
                     resultPageVariant = BuildResultPageVariant(processNode, resultSendingPageTitle, resultPageScript, showScore, includeFirstOption, includeSecondOption, includeThirdOption, includeFourthOption, mediaTag, closeResultSendingPanelAfterSecs, includeFifthOption);
                     scriptSection = BuildScriptSection(processNode, resultSendingPageTitle, resultScript, showScore, includeFirstOption, includeSecondOption, includeThirdOption, includeFourthOption, sizedMediaTag);
@@ -474,7 +474,7 @@ namespace Export
                     pageContent += Strings.GetString(17932);
                 }
                 reportPage = generateReportPage(processNode, childNodes, DisplayOrder, calculationId, labelSuffix + auxiliaryText, labelSuffix + Strings.GetString(17092), labelSuffix + Strings.GetString(17122));
-                if (!hideReport)
+                if (!hideReport && !appendReport)
                 {
                     pageContent += reportPage;
                 }

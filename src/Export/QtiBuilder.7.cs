@@ -32,7 +32,7 @@ namespace Export
                 String scriptElement; bool useCustomScript; String customSetting; bool presentationWasLoaded;
                 string interactionName, parentFolder;
 
-                string nodeType = childNodes.Item(index).Attributes[StringTable.StringTable.Get(1816)].Value;
+                string nodeType = childNodes.Item(index).Attributes?[StringTable.StringTable.Get(1816)]?.Value;
 
                 if (nodeType == StringTable.StringTable.Get(8732))
                 {
@@ -386,27 +386,30 @@ namespace Export
                         writer.WriteLine(StringTable.StringTable.Get(21860) + interactionName + StringTable.StringTable.Get(16856));
                         writer.WriteLine(StringTable.StringTable.Get(21886) + GetPropertyText(childNodes.Item(index), materialNode, 271) + StringTable.StringTable.Get(21954));
                         writer.WriteLine(StringTable.StringTable.Get(21966) + GetPropertyText(childNodes.Item(index), materialNode, 272) + StringTable.StringTable.Get(21954));
-                        try
-                        {
-                            string extraValue = GetPropertyValue(childNodes.Item(index), materialNode, 615);
-                            interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22034) + extraValue + StringTable.StringTable.Get(13396);
-                        }
-                        catch (Exception)
-                        {
-                        }
-
-                        interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22058) + GetPropertyText(childNodes.Item(index), materialNode, 271) + StringTable.StringTable.Get(22124) + GetPropertyText(childNodes.Item(index), materialNode, 272) + StringTable.StringTable.Get(22142);
                         if (GetNodeSetting(childNodes.Item(index), materialNode, 269, StringTable.StringTable.Get(7334), 0).ToLower().Equals(StringTable.StringTable.Get(2092)))
                         {
                             writer.WriteLine(StringTable.StringTable.Get(22152) + GetNodeSetting(childNodes.Item(index), materialNode, 269, StringTable.StringTable.Get(7334), 1) + StringTable.StringTable.Get(21954));
-                            interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22216) + GetNodeSetting(childNodes.Item(index), materialNode, 269, StringTable.StringTable.Get(7334), 1) + StringTable.StringTable.Get(22142);
                         }
-                        interactionAttributes += StringTable.StringTable.Get(7904);
 
                         writer.WriteLine(StringTable.StringTable.Get(22240));
                         writer.WriteLine(StringTable.StringTable.Get(22260));
                         writer.Close();
                     }
+                    try
+                    {
+                        string extraValue = GetPropertyValue(childNodes.Item(index), materialNode, 615);
+                        interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22034) + extraValue + StringTable.StringTable.Get(13396);
+                    }
+                    catch (Exception)
+                    {
+                    }
+
+                    interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22058) + GetPropertyText(childNodes.Item(index), materialNode, 271) + StringTable.StringTable.Get(22124) + GetPropertyText(childNodes.Item(index), materialNode, 272) + StringTable.StringTable.Get(22142);
+                    if (GetNodeSetting(childNodes.Item(index), materialNode, 269, StringTable.StringTable.Get(7334), 0).ToLower().Equals(StringTable.StringTable.Get(2092)))
+                    {
+                        interactionAttributes = interactionAttributes + StringTable.StringTable.Get(22216) + GetNodeSetting(childNodes.Item(index), materialNode, 269, StringTable.StringTable.Get(7334), 1) + StringTable.StringTable.Get(22142);
+                    }
+                    interactionAttributes += StringTable.StringTable.Get(7904);
 
                     result = result
                     + StringTable.StringTable.Get(22300) + interactionName + StringTable.StringTable.Get(13396) + interactionAttributes + StringTable.StringTable.Get(7872);

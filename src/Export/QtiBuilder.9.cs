@@ -24,31 +24,30 @@ namespace Export
             if (showFirst)
             {
                 string text4 = GetBoxStyle(node, 404, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".0." + questionIndex + "." + text2 + "." + text3 + "\">";
+                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".0." + questionIndex + "." + text2 + "." + text3 + "\"></div></div>";
             }
             if (showSecond)
             {
                 string text4 = GetBoxStyle(node, 518, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".1." + questionIndex + "." + text2 + "." + text3 + "\">";
+                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".1." + questionIndex + "." + text2 + "." + text3 + "\"></div></div>";
             }
             if (showThird)
             {
                 string text4 = GetBoxStyle(node, 519, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".2." + questionIndex + "." + text2 + "." + text3 + "\">";
+                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".2." + questionIndex + "." + text2 + "." + text3 + "\"></div></div>";
             }
             if (showFourth)
             {
                 string text4 = GetBoxStyle(node, 520, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".3." + questionIndex + "." + text2 + "." + text3 + "\">";
+                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".3." + questionIndex + "." + text2 + "." + text3 + "\"></div></div>";
             }
             if (showFifth)
             {
                 string text4 = GetBoxStyle(node, 521, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".4." + questionIndex + "." + text2 + "." + text3 + "\">";
+                text = text + "<div style=\"" + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" xlang=\"\" focusIndex=\"" + labelSuffix + ".4." + questionIndex + "." + text2 + "." + text3 + "\"></div></div>";
             }
             ReadStyleSetting(node, 382, bInherit: false, "0", 0);
             ReadStyleSetting(node, 383, bInherit: false, "0", 0);
-            text += "</div></div>";
             text += "</div>";
             return text;
         }
@@ -73,29 +72,29 @@ namespace Export
             if (showFirst)
             {
                 string text4 = GetBoxStyle(node, 404, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".0\">";
+                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".0\"></div></div>";
             }
             if (showSecond)
             {
                 string text4 = GetBoxStyle(node, 518, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".1\">";
+                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".1\"></div></div>";
             }
             if (showThird)
             {
                 string text4 = GetBoxStyle(node, 519, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".2\">";
+                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".2\"></div></div>";
             }
             if (showFourth)
             {
                 string text4 = GetBoxStyle(node, 520, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".3\">";
+                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".3\"></div></div>";
             }
             if (showFifth)
             {
                 string text4 = GetBoxStyle(node, 521, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".4\">";
+                text = text + "<div style=\"float:left; width:190px; " + text4 + " padding:5px; margin:5px;\"><div name=\"answerText\" id=\"answerText\" xlang=\"\" focusIndex=\"" + questionIndex + "." + text2 + "." + text3 + ".4\"></div></div>";
             }
-            text += "</div></div></div></div>";
+            text += "</div></div>";
             return text;
         }
 
@@ -106,27 +105,27 @@ namespace Export
             if (showFirst)
             {
                 string text2 = GetColumnStyle(node, 404, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text2 + "\">";
+                text = text + "<div style=\"float:left; width:190px; " + text2 + "\"></div>";
             }
             if (showSecond)
             {
                 string text2 = GetColumnStyle(node, 518, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text2 + "\">";
+                text = text + "<div style=\"float:left; width:190px; " + text2 + "\"></div>";
             }
             if (showThird)
             {
                 string text2 = GetColumnStyle(node, 519, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text2 + "\">";
+                text = text + "<div style=\"float:left; width:190px; " + text2 + "\"></div>";
             }
             if (showFourth)
             {
                 string text2 = GetColumnStyle(node, 520, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text2 + "\">";
+                text = text + "<div style=\"float:left; width:190px; " + text2 + "\"></div>";
             }
             if (showFifth)
             {
                 string text2 = GetColumnStyle(node, 521, bInherit: false, "0", 0, encodeValues);
-                text = text + "<div style=\"float:left; width:190px; " + text2 + "\">";
+                text = text + "<div style=\"float:left; width:190px; " + text2 + "\"></div>";
             }
             text += attributes;
             text += content;
@@ -158,7 +157,7 @@ namespace Export
             double masteryScore = 80.0;
             try
             {
-                masteryScore = double.Parse(GetStyleAttribute(styleNode, 349, bInherit: false));
+                masteryScore = double.Parse(GetStyleAttribute(styleNode, 349, bInherit: false), System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -168,7 +167,7 @@ namespace Export
             text += "var isMobile =false;\r\n";
             text += "function onFirst(){}\r\n";
             text += "var resultSendingPageLocation=\"resultSenderMediaResponses.html\";\r\n";
-            text = text + "var masteryScore = " + masteryScore + ";\r\n";
+            text = text + "var masteryScore = " + masteryScore.ToString(System.Globalization.CultureInfo.InvariantCulture) + ";\r\n";
             text += "</script>\r\n";
             bool flag;
             text = text + "\r\n" + ScriptOutput;
@@ -188,7 +187,7 @@ namespace Export
             }
             text += "function getQuestionRecord(){\r\nreturn new Array (";
             text += "\">";
-            text = text + "',\r\n'<div style=\"display:none;\"><style>.px7 {width:" + masteryScore + "%}</style></div>";
+            text = text + "',\r\n'<div style=\"display:none;\"><style>.px7 {width:" + masteryScore.ToString(System.Globalization.CultureInfo.InvariantCulture) + "%}</style></div>";
             text += "\">";
             return text + "';\r\n</script>\r\n";
         }

@@ -200,10 +200,11 @@ namespace Export
 				//remove backgroundNode if it was added
 				if (backgroundNode != null)
 				{
-					xmlDocument.DocumentElement.SelectSingleNode("dependencies").RemoveChild(backgroundNode);
+					backgroundNode.ParentNode.RemoveChild(backgroundNode);
 					backgroundNode = null;
 				}
-				writer.Close();
+				if (writer != null)
+					writer.Close();
 			}
 			if (!returnType.Equals("HTML") && !returnType.Equals("UI") && !returnType.Equals("UIWIews"))
 			{
@@ -284,7 +285,7 @@ namespace Export
 				startPos = str.IndexOf("*", i);
 				if (startPos == -1)
 					startPos = str.IndexOf("**", i);
-				string expression = str.Substring(startPos + 1, str.IndexOf("**", startPos + 1) - startPos - 1);
+				string expression = str.Substring(startPos + 2, str.IndexOf("**", startPos + 2) - startPos - 2);
 				if (expression.IndexOf("commaSepList") != -1)
 				{
 					str = str.Replace(String.Format("**{0}**", "commaSepList"), output);
@@ -294,7 +295,7 @@ namespace Export
 				else if (expression.IndexOf("childrenOfCategoryType") != -1)
 				{
 					StringBuilder childrenOutput = new StringBuilder();
-					string innerCat = (expression.Substring(5));
+					string innerCat = (expression.Substring("childrenOfCategoryType".Length));
 					if (innerCat == Shared.QtiNodeTypes.Setting)
 					{
 						XmlNodeList childList = (node.SelectSingleNode("variables").ChildNodes);
@@ -303,7 +304,7 @@ namespace Export
 							if (!done.Contains(childList[idx].Attributes["Type"].Value))
 								childrenOutput.Append(ExpandNode(childList[idx], idx));
 						}
-						str = str.Replace(String.Format("**{0}**", "$variables"), childrenOutput.ToString());
+						str = str.Replace(String.Format("**{0}**", "childrenOfCategoryType" + innerCat), childrenOutput.ToString());
 					}
 					else
 					{
@@ -319,7 +320,7 @@ namespace Export
 				else if (expression.IndexOf("$") != -1)
 				{
 					StringBuilder childrenOutput = new StringBuilder();
-					string innerCat = expression.Substring(6);
+					string innerCat = expression.Substring(1);
 					done.Add(innerCat);
 					XmlNodeList childList = node.SelectNodes(string.Format("{0}[@Type = '{1}']", "variable", innerCat));
 					for (int idx = 0; idx < childList.Count; idx++)
