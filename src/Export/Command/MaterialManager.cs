@@ -54,11 +54,11 @@ namespace Export.Command
             rvtMaterial.color = new RvtColor(0.46875, 0.46875, 0.46875, 1.0);
             this.materialMap.Add(ElementId.InvalidElementId.IntegerValue, rvtMaterial);
             this.context.rvtBim.materials.Add(rvtMaterial);
-            RvtMaterial rvtMaterial2 = new RvtMaterial();
-            rvtMaterial2.materialId = -100;
-            rvtMaterial2.color = CommonTools.GetRvtColor("#00A400");
-            this.materialMap.Add(-100, rvtMaterial2);
-            this.context.rvtBim.materials.Add(rvtMaterial2);
+            RvtMaterial plantMaterial = new RvtMaterial();
+            plantMaterial.materialId = -100;
+            plantMaterial.color = CommonTools.GetRvtColor("#00A400");
+            this.materialMap.Add(-100, plantMaterial);
+            this.context.rvtBim.materials.Add(plantMaterial);
         }
         //定义每个产品类型的缺省的材质。
         private int GetDefaultMaterialIdByProductType(string type)
@@ -216,10 +216,10 @@ namespace Export.Command
         private void SetTextureLibPath()
         {
             RegistryKey registryKey = Registry.LocalMachine;
-            RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1");
-            this.context.rvtBim.textureFolder = registryKey2?.GetValue("LibraryPaths")?.ToString();
+            RegistryKey textureLibraryKey = registryKey.OpenSubKey("SOFTWARE\\WOW6432Node\\Autodesk\\ADSKTextureLibrary\\1");
+            this.context.rvtBim.textureFolder = textureLibraryKey?.GetValue("LibraryPaths")?.ToString();
             registryKey.Close();
-            registryKey2?.Close();
+            textureLibraryKey?.Close();
         }
         
         private void FindTextureAsset(AssetProperty ap,ref RvtMaterial rvtMaterial)

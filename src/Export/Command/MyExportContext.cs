@@ -152,10 +152,10 @@ namespace Export.Command
 
 				if (!flag)
 				{
-					AreaVolumev al = new AreaVolumev();
-					al.GetData(CurrentElement);
-					CurrentRvtShape.area = al.Area;
-					CurrentRvtShape.volumev = al.Volumev;
+					AreaVolumev areaVolume = new AreaVolumev();
+					areaVolume.GetData(CurrentElement);
+					CurrentRvtShape.area = areaVolume.Area;
+					CurrentRvtShape.volumev = areaVolume.Volumev;
 				}
 			}
 			CurrentRvtShape = null;
@@ -198,11 +198,11 @@ namespace Export.Command
 				if (!flag)
 				{
 					//为了保存面积和体积
-					AreaVolumev al = new AreaVolumev();
-					al.GetData(CurrentElement);
+					AreaVolumev areaVolume = new AreaVolumev();
+					areaVolume.GetData(CurrentElement);
 
-					CurrentRvtShape.area = al.Area;
-					CurrentRvtShape.volumev = al.Volumev;
+					CurrentRvtShape.area = areaVolume.Area;
+					CurrentRvtShape.volumev = areaVolume.Volumev;
 				}
 
 				this.CurrentTransform = null;

@@ -87,22 +87,22 @@ namespace Export.Command
         private double[] GetInstanceTransform(Transform transform)
         {
 
-            double[] vv = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
+            double[] matrix = { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 };
             //旋转矩阵，单位是m
-            vv[0] = CommonTools.GetDecimal(transform.BasisX.X, 5);
-            vv[1] = CommonTools.GetDecimal(transform.BasisX.Y, 5);
-            vv[2] = CommonTools.GetDecimal(transform.BasisX.Z, 5);
-            vv[4] = CommonTools.GetDecimal(transform.BasisY.X, 5);
-            vv[5] = CommonTools.GetDecimal(transform.BasisY.Y, 5);
-            vv[6] = CommonTools.GetDecimal(transform.BasisY.Z, 5);
-            vv[8] = CommonTools.GetDecimal(transform.BasisZ.X, 5);
-            vv[9] = CommonTools.GetDecimal(transform.BasisZ.Y, 5);
-            vv[10] = CommonTools.GetDecimal(transform.BasisZ.Z, 5);
+            matrix[0] = CommonTools.GetDecimal(transform.BasisX.X, 5);
+            matrix[1] = CommonTools.GetDecimal(transform.BasisX.Y, 5);
+            matrix[2] = CommonTools.GetDecimal(transform.BasisX.Z, 5);
+            matrix[4] = CommonTools.GetDecimal(transform.BasisY.X, 5);
+            matrix[5] = CommonTools.GetDecimal(transform.BasisY.Y, 5);
+            matrix[6] = CommonTools.GetDecimal(transform.BasisY.Z, 5);
+            matrix[8] = CommonTools.GetDecimal(transform.BasisZ.X, 5);
+            matrix[9] = CommonTools.GetDecimal(transform.BasisZ.Y, 5);
+            matrix[10] = CommonTools.GetDecimal(transform.BasisZ.Z, 5);
             // 平移矩阵，单位是m
-            vv[12] = CommonTools.GetMeter(transform.Origin.X);
-            vv[13] = CommonTools.GetMeter(transform.Origin.Y);
-            vv[14] = CommonTools.GetMeter(transform.Origin.Z);
-            return vv;
+            matrix[12] = CommonTools.GetMeter(transform.Origin.X);
+            matrix[13] = CommonTools.GetMeter(transform.Origin.Y);
+            matrix[14] = CommonTools.GetMeter(transform.Origin.Z);
+            return matrix;
         }
     }
 }
