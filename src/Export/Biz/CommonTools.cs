@@ -19,8 +19,7 @@ namespace Export.Biz
         {
             double squareMeter = UnitUtils.ConvertFromInternalUnits(squareFeet, DisplayUnitType.DUT_SQUARE_METERS);
             string value = squareMeter.ToString("0.####");
-            double decimals = double.Parse(value);
-            return decimals;
+            return double.Parse(value);
         }
 
         /// <summary>
@@ -32,8 +31,7 @@ namespace Export.Biz
         {
             double cubicMeter = UnitUtils.ConvertFromInternalUnits(cubicFeet, DisplayUnitType.DUT_CUBIC_METERS);
             string value = cubicMeter.ToString("0.####");
-            double decimals = double.Parse(value);
-            return decimals;
+            return double.Parse(value);
         }
         /// <summary>
         /// 英尺——>米
@@ -44,8 +42,7 @@ namespace Export.Biz
         {
             double meter = UnitUtils.ConvertFromInternalUnits(feet, DisplayUnitType.DUT_METERS);
             string value = meter.ToString("0.####");
-            double decimals = double.Parse(value);
-            return decimals;
+            return double.Parse(value);
         }
         
         public static double GetDecimal(double value, int dec)
@@ -57,8 +54,7 @@ namespace Export.Biz
                 sb.Append("#");
             }
             string mValue = value.ToString(sb.ToString());
-            double decimals = double.Parse(mValue);
-            return decimals;
+            return double.Parse(mValue);
         }
 
         
@@ -70,8 +66,7 @@ namespace Export.Biz
         public static RvtColor GetRvtColor(string htmlColor)
         {
             System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml(htmlColor);
-            RvtColor rvtColor = new RvtColor(color.R / 255.0, color.G / 255.0, color.B/255.0, color.A/ 255.0);
-            return rvtColor;
+            return new RvtColor(color.R / 255.0, color.G / 255.0, color.B/255.0, color.A/ 255.0);
         }
         public static void SerializeJson(object obj, string path)
         {

@@ -163,8 +163,7 @@ namespace Export.Command
         
         private void ReadTextureAsset(Asset asset,ref RvtMaterial  rvtMaterial)
         {
-            AssetProperty ap = asset;
-            this.FindTextureAsset(ap,ref rvtMaterial);
+            this.FindTextureAsset(asset,ref rvtMaterial);
             
             this.ReadSchemaColor(asset, ref rvtMaterial);
             
@@ -182,7 +181,7 @@ namespace Export.Command
             if (color != null)
             {
                 double t = material.Transparency / 100.0;
-                rvtMaterial.color = new RvtColor((double)color.Red / 255.0, (double)color.Green / 255.0, (double)color.Blue / 255.0, 1 - t);
+                rvtMaterial.color = new RvtColor(color.Red / 255.0, color.Green / 255.0, color.Blue / 255.0, 1 - t);
             }
             else
             {
@@ -195,20 +194,15 @@ namespace Export.Command
             RvtTexture rvtTexture = new RvtTexture();
             
             AssetPropertyString assetPropertyString = textureAsset["unifiedbitmap_Bitmap"] as AssetPropertyString;
-            string textureStr = assetPropertyString.Value.Split(new char[]{'|'})[0];
-            rvtTexture.texture = textureStr;
+            rvtTexture.texture = assetPropertyString.Value.Split(new char[]{'|'})[0];
             AssetPropertyDistance realWorldOffsetX = this.GetRealWorldOffsetX(textureAsset);
-            double offsetX = UnitUtils.Convert(realWorldOffsetX.Value, realWorldOffsetX.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
+            rvtTexture.offsetX = UnitUtils.Convert(realWorldOffsetX.Value, realWorldOffsetX.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
             AssetPropertyDistance realWorldOffsetY = this.GetRealWorldOffsetY(textureAsset);
-            double offsetY = UnitUtils.Convert(realWorldOffsetY.Value, realWorldOffsetY.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
+            rvtTexture.offsetY = UnitUtils.Convert(realWorldOffsetY.Value, realWorldOffsetY.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
             AssetPropertyDistance realWorldScaleX = this.GetRealWorldScaleX(textureAsset);
-            double realWorldScaleXM = UnitUtils.Convert(realWorldScaleX.Value, realWorldScaleX.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
+            rvtTexture.realWorldScaleX = UnitUtils.Convert(realWorldScaleX.Value, realWorldScaleX.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
             AssetPropertyDistance realWorldScaleY = this.GetRealWorldScaleY(textureAsset);
-            double realWorldScaleYM = UnitUtils.Convert(realWorldScaleY.Value, realWorldScaleY.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
-            rvtTexture.offsetX = offsetX;
-            rvtTexture.offsetY = offsetY;
-            rvtTexture.realWorldScaleX = realWorldScaleXM;
-            rvtTexture.realWorldScaleY = realWorldScaleYM;
+            rvtTexture.realWorldScaleY = UnitUtils.Convert(realWorldScaleY.Value, realWorldScaleY.DisplayUnitType, DisplayUnitType.DUT_DECIMAL_FEET);
 
             return rvtTexture;
         }

@@ -87,10 +87,6 @@ namespace Export.Command
 		 * */
 		public RenderNodeAction OnViewBegin(ViewNode node)
 		{
-			ElementId id = node.ViewId;
-			View3D currentView = document.GetElement(id) as View3D;
-			
-			string name = currentView.ViewName;
 			node.LevelOfDetail = 8;
 			return RenderNodeAction.Proceed;
 		}
@@ -145,12 +141,9 @@ namespace Export.Command
 
 				var tuple = rvtBim.AddShape(this.CurrentRvtShape,product.catId);
 
-				var meshId = tuple.Item1;
-					
-				CurrentInstance.meshId = meshId;
-				var flag = tuple.Item2;
+				CurrentInstance.meshId = tuple.Item1;
 
-				if (!flag)
+				if (!tuple.Item2)
 				{
 					AreaVolumev areaVolume = new AreaVolumev();
 					areaVolume.GetData(CurrentElement);
@@ -171,10 +164,6 @@ namespace Export.Command
 		 * */
 		public RenderNodeAction OnInstanceBegin(InstanceNode node)
 		{
-			
-			ElementId elementId = node.GetSymbolId();
-			Transform transform = node.GetTransform();
-			
 			return RenderNodeAction.Proceed;
 		}
 		
@@ -193,9 +182,8 @@ namespace Export.Command
 
 				var tuple = rvtBim.AddShape(CurrentRvtShape, product.catId);
 				CurrentInstance.meshId = tuple.Item1;
-				var flag = tuple.Item2;
 
-				if (!flag)
+				if (!tuple.Item2)
 				{
 					//为了保存面积和体积
 					AreaVolumev areaVolume = new AreaVolumev();
@@ -315,13 +303,9 @@ namespace Export.Command
 			IList<PolymeshFacet> facets = node.GetFacets();
 			foreach (PolymeshFacet facet in facets)
 			{
-				int v1 = facet.V1;
-				int v2 = facet.V2;
-				int v3 = facet.V3;
-				
-				rvtFace.indices.Add(v1);
-				rvtFace.indices.Add(v2);
-				rvtFace.indices.Add(v3);
+				rvtFace.indices.Add(facet.V1);
+				rvtFace.indices.Add(facet.V2);
+				rvtFace.indices.Add(facet.V3);
 			}
 			CurrentRvtShape.AddFace(rvtFace);
 		}

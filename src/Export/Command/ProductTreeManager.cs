@@ -63,12 +63,6 @@ namespace Export.Command
         /// <param name="fileDir"></param>
         public void Save(string fileDir)
         {
-            List<TreeNode> datas = new List<TreeNode>();
-            foreach (TreeNode node in levelNodes.Values)
-            {
-                datas.Add(node);
-            }
-
             string filePath = fileDir + Path.DirectorySeparatorChar + "tree.json";
             CommonTools.SerializeJson(levelNodes,filePath);
         }

@@ -75,8 +75,7 @@ namespace Export.Command
             {
                 return null;
             }
-            RvtShape shape = ExportShape(element, mesh);
-            return shape;
+            return ExportShape(element, mesh);
         }
 
         /// <summary>

@@ -103,7 +103,6 @@ namespace Export.Command
         /// </summary>
         private void SaveBimFile()
         {
-            string path = bimDir + Path.DirectorySeparatorChar + "bim.json";
             string zipPath = bimDir + Path.DirectorySeparatorChar + "bim.gz";
             WriteGzip(rvtBim, zipPath);
         }

@@ -42,8 +42,7 @@ namespace Export.Command.Assets
             }
             if (tintEnabled == 1 && doubles != null)
             {
-                RvtColor rvtColor = new RvtColor(doubles[0], doubles[1], doubles[2], doubles[3]);
-                return rvtColor;
+                return new RvtColor(doubles[0], doubles[1], doubles[2], doubles[3]);
             }
             return null;
         }
