@@ -50,7 +50,7 @@ namespace Export.Command
         private void InitDefaultMaterials()
         {
             RvtMaterial rvtMaterial = new RvtMaterial();
-            rvtMaterial.materialId = -1;
+            rvtMaterial.materialId = ElementId.InvalidElementId.IntegerValue;
             rvtMaterial.color = new RvtColor(0.46875, 0.46875, 0.46875, 1.0);
             this.materialMap.Add(ElementId.InvalidElementId.IntegerValue, rvtMaterial);
             this.context.rvtBim.materials.Add(rvtMaterial);
@@ -67,7 +67,7 @@ namespace Export.Command
             switch (type)
             {
                 case "植物": return -100;
-                default: return -1;
+                default: return ElementId.InvalidElementId.IntegerValue;
             }
         }
         // 根据元素 id 生成与之相应的材质
