@@ -613,14 +613,14 @@ namespace Export
         private void WriteTable(DataSet source, ref int rowCount, TypeCode RowType, DataGridView dgv)
         {
             int writeCount = 0;
-            int rowIndx = 2;
+            int colIndex = 2;
             for (int i = 0; i < source.Tables[0].Columns.Count; i++)
             {
                 if (dgv.Columns[i].Visible)
                 {
                     WriteValue(ValueTypes.xlsText, CellFont.xlsFont1, CellAlignment.xlsCentreAlign, CellHiddenLocked.xlsNormal,
-                        rowCount, rowIndx, dgv.Columns[i].HeaderText);
-                    rowIndx++;
+                        rowCount, colIndex, dgv.Columns[i].HeaderText);
+                    colIndex++;
                 }
             }
             int R = 0;
@@ -632,7 +632,7 @@ namespace Export
                     break;
                 }
 
-                rowIndx = 0;
+                colIndex = 0;
                 rowCount++;
                 writeCount++;
                 WriteValue(ValueTypes.xlsinteger, CellFont.xlsFont1, CellAlignment.xlsCentreAlign, CellHiddenLocked.xlsNormal, rowCount, 1, dgv.Rows[writeCount-1].HeaderCell.Value);
@@ -646,8 +646,8 @@ namespace Export
                         {
                             strRowType = "System.String";
                         }
-                        WriteValue(strRowType, rowCount, rowIndx + 2, row[i]);
-                        rowIndx++;
+                        WriteValue(strRowType, rowCount, colIndex + 2, row[i]);
+                        colIndex++;
                     }
                 }
                 R++;
