@@ -695,7 +695,7 @@ namespace Export
                     {
                         dTime = mainData.mainPara.Para.KinInteTime * stage / 1000f;
                     }
-                    int nRowCnt = colCnt;
+                    int nTimeCol = colCnt;
                     if (mainData.mainPara.protocol.MeasMode == 1)//Curve Reading
                     {
                         for (int row = 0; row < mainData.DataSets[j].Tables[stage].Rows.Count; row++)
@@ -711,7 +711,7 @@ namespace Export
                                     if (csplot == true)//because of the Cps
                                     {
                                         csplot = false;
-                                        WriteValue(ValueTypes.xlsnumber, CellFont.xlsFont0, CellAlignment.xlsGeneralAlign, CellHiddenLocked.xlsNormal, rowCount, nRowCnt, dTime, 2);
+                                        WriteValue(ValueTypes.xlsnumber, CellFont.xlsFont0, CellAlignment.xlsGeneralAlign, CellHiddenLocked.xlsNormal, rowCount, nTimeCol, dTime, 2);
                                     }
 
                                     //Write the Data
@@ -751,7 +751,7 @@ namespace Export
                                     if (csplot == true)
                                     {
                                         csplot = false;
-                                        WriteValue(ValueTypes.xlsnumber, CellFont.xlsFont0, CellAlignment.xlsGeneralAlign, CellHiddenLocked.xlsNormal, rowCount, nRowCnt, dTime, 2);
+                                        WriteValue(ValueTypes.xlsnumber, CellFont.xlsFont0, CellAlignment.xlsGeneralAlign, CellHiddenLocked.xlsNormal, rowCount, nTimeCol, dTime, 2);
                                     }
 
                                     //Write the Data
