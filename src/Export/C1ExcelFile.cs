@@ -510,24 +510,24 @@ namespace Export
                     char[] delimiterChars = { '\n' };
                     string[] strList = row[i].ToString().Split(delimiterChars);
                     double dResult = 0;
-                    string dValue = "";
+                    string strValue = "";
                     bool bParsed = false;
                     if (strList.Length > 2)
                     {
                         bParsed = double.TryParse(strList[2], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
-                        dValue = strList[2];
+                        strValue = strList[2];
                     }
                     else if (strList.Length > 1)
                     {
                         bParsed = double.TryParse(strList[1], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
-                        dValue = strList[1];
+                        strValue = strList[1];
                     }
                     else if (strList.Length==1)
                     {
                         bParsed = double.TryParse(strList[0], System.Globalization.NumberStyles.Float, Constants.OSCultureInfo, out dResult);
-                        dValue = strList[0];
+                        strValue = strList[0];
                     }
-                    if (string.IsNullOrEmpty(dValue))
+                    if (string.IsNullOrEmpty(strValue))
                     {
                         WriteValue(strRowType, rowCount, i + 2, DBNull.Value);
                     }
@@ -537,7 +537,7 @@ namespace Export
                     }
                     else
                     {
-                        WriteValue("System.String", rowCount, i + 2, dValue);
+                        WriteValue("System.String", rowCount, i + 2, strValue);
                     }
                 }
             }
