@@ -971,7 +971,7 @@ namespace Export
                         break;
                     case "System.DateTime":
                         DateTime vtDateTimeValue = DateTime.Parse(value.ToString(), System.Globalization.CultureInfo.CurrentCulture);
-                        Double xlDateValue = Convert.ToDouble(vtDateTimeValue.ToOADate());
+                        Double xlDateValue = vtDateTimeValue.ToOADate();
                         this.WriteValue(C1ExcelFile.ValueTypes.xlsnumber,
                           C1ExcelFile.CellFont.xlsFont0,
                           C1ExcelFile.CellAlignment.xlsGeneralAlign,
