@@ -441,7 +441,6 @@ namespace Export
             m_Sheet = m_WorkBook.Sheets[0];
             m_Sheet.Name = Path.GetFileNameWithoutExtension(FileName);
             CreateXLStyle();
-            int i = m_Sheet.DefaultColumnWidth;
             m_Sheet.DefaultColumnWidth = 1234;
             m_Sheet.PrintSettings.Header = Header;
             m_Sheet.PrintSettings.Footer = Footer;
