@@ -1082,17 +1082,8 @@ namespace Export
         /// <param name="CellFormat">For Dates 12=dd-MMM-yy,13=d-MMM-yy,14=MMM-yy</param>
         public void WriteValue(ValueTypes ValueType, CellFont CellFontUsed, CellAlignment Alignment, CellHiddenLocked HiddenLocked, int row, int col, object value, int CellFormat)
         {
-            int wsRow = 0;
-
             //Rows above 32767 are valid sheet rows too
-            if (row > 32767)
-            {
-                wsRow = row - 1;
-            }
-            else
-            {
-                wsRow = row - 1;
-            }
+            int wsRow = row - 1;
             int wsCol = 0;
             //Col 32768 => 65536 (-32768)
             if (col > 32767)
