@@ -14,9 +14,7 @@ namespace Export
       C1XLBook book = new C1XLBook();
       book.Load(FileName);
 
-      DataTable dt = new DataTable();
-
-      dt = XLS2DataTable(book.Sheets[0]);
+      DataTable dt = XLS2DataTable(book.Sheets[0]);
       using (ImportForm objImport = new ImportForm(dt))
       {
         objImport.ShowDialog();
@@ -28,7 +26,7 @@ namespace Export
     public DataTable GetTextData(string FileName)
     {
       DataTable table = new DataTable();
-      table.Columns.Add(string.Format("1"));
+      table.Columns.Add("1");
 
       TextReader txt = new StreamReader(FileName);               
       string line;
@@ -48,12 +46,12 @@ namespace Export
     #region private Functions
     private DataTable XLS2DataTable(XLSheet sheet)
     {
-      DataTable table = new DataTable();;
+      DataTable table = new DataTable();
       if (sheet != null)
       {
         for (int j = 0; j < sheet.Columns.Count; j++)
         {
-          table.Columns.Add(string.Format("{0}",(j + 1).ToString()));
+          table.Columns.Add((j + 1).ToString());
         }
 
         for (int i = 0; i < sheet.Rows.Count; i++)
