@@ -117,7 +117,7 @@ namespace Export
 
             static void SubReportFetchRecord(ref bool Eof)
             {
-                string _ids = report.FieldByName("id").Value.ToString();
+                string billId = report.FieldByName("id").Value.ToString();
                 string sql = @"SELECT a.[fid] as id,a.[fxh] as xh,a.[fmz] as mz ,a.[fjz] as jz,a.[fms] as"
       + @" ms,b.fbillno as gh,c.fcustom as kh,d.fname as bl,e.fcolor as ys,f.fname as czr FROM [t_newxmd] a left join t_rggl b"
       + @" on a.[fgid] = b.fgid left join t_orderbill c on b.finterid = c.finterid left join t_ictype d "
@@ -125,7 +125,7 @@ namespace Export
       + @"b.fentryid = e.fentryid left join t_user f on a.[fuser] = f.fuserid where a.[fid] in "
       + @"(SELECT  [fxmdid] FROM [t_billentry] where [fbillid] = @fbillid)";
                 System.IO.File.WriteAllText(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "er.txt"), sql);
-                DataTable dt = DbHelperSQL.Query(sql, new SqlParameter("@fbillid", _ids)).Tables[0];
+                DataTable dt = DbHelperSQL.Query(sql, new SqlParameter("@fbillid", billId)).Tables[0];
                 FillRecordToReport(sub, dt);
             }
 
