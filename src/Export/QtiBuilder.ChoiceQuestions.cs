@@ -19,7 +19,7 @@ namespace Export
 			string qid = qNode.Attributes.GetNamedItem(StringTable.Get(1914)).Value;
 			string qtntag = ExtractNodeValue(qNode, hdr, qnum);
 			string ansint = BaseTemplate;
-			if (ansint == null || shuffle || IsAppendedOutput)
+			if (ansint == null || IsMultipleFormat || IsAppendedOutput)
 			{
 				ansint = qtntag + (EscapeValues ? StringTable.Get(13078) : "");
 			}
@@ -49,7 +49,7 @@ namespace Export
 			}
 
 			// Linear Order
-			if (!shuffle && !IsAppendedOutput)
+			if (!IsMultipleFormat && !IsAppendedOutput)
 			{
 				XmlNodeList hints = qNode.SelectSingleNode(StringTable.Get(1802)).ChildNodes;
 				for (int j = 0; j < hints.Count; j++)
@@ -289,12 +289,12 @@ namespace Export
 				return
 					BuildWithDefaults(qNode, hdr, qnum, qidnumnb, ansint, qtntag, qidnum, nextnum,
 					              interaction, feedback, "", links, respvar, conditions, "");
-			else if (manrand)
+			else if (IsInlineFormat)
 				return
 					BuildItemMarkup(qNode, hdr, qnum, qidnumnb, ansint, qtntag, qidnum, nextnum,
 					              corresp2, scoring, "", links, respvar, conditions, "",
 					              ReadNumericValue(qNode, hdr), false, false, false);
-			else if (shuffle)
+			else if (IsMultipleFormat)
 				return
 					((exporttype.ToLower().Equals(StringTable.Get(49146))) ? StringTable.Get(54208) : StringTable.Get(54184)) +
 					BuildItemMarkup(qNode, hdr, "", qidnumnb, ansint, qtntag, qidnum, nextnum,

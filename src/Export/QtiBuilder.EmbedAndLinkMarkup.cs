@@ -146,7 +146,7 @@ namespace Export
 			string mediaReference = "";
 			if (hasMedia)
 			{
-				if (IsBulkFormat || Wsuf1e3dwZ || pAuffFsdXs || IsAppendedOutput)
+				if (IsBulkFormat || IsInlineFormat || IsMultipleFormat || IsAppendedOutput)
 				{
 					bulkMarkup += BuildSizedTag(mediaFile);
 					secondMarkup += BuildSizeParameters(mediaFile);
@@ -210,11 +210,11 @@ namespace Export
 			{
 				return bulkMarkup;
 			}
-			if (Wsuf1e3dwZ)
+			if (IsInlineFormat)
 			{
 				return secondMarkup;
 			}
-			if (pAuffFsdXs)
+			if (IsMultipleFormat)
 			{
 				return thirdMarkup;
 			}
@@ -300,7 +300,7 @@ namespace Export
 			{
 				mode = StringTable.StringTable.dRxfdpXGkd(41236);
 			}
-			if (Wsuf1e3dwZ && !EscapeValues)
+			if (IsInlineFormat && !EscapeValues)
 			{
 				result += StringTable.StringTable.dRxfdpXGkd(45958) + linkId + StringTable.StringTable.dRxfdpXGkd(16856) + content + StringTable.StringTable.dRxfdpXGkd(40774);
 			}

@@ -53,7 +53,7 @@ namespace Export
             claAssessment += healType1 + qTypeItemresource;
 
             // These are only to be done for singel questions not for question pool                
-            if (!isQuestionPool && !this.Wsuf1e3dwZ)
+            if (!isQuestionPool && !this.IsInlineFormat)
             {
                 responseoutcomevalue +=
                    StringTable.Get(46508) +
@@ -198,11 +198,11 @@ namespace Export
             {
                 return itemreference;
             }
-            else if (this.Wsuf1e3dwZ)
+            else if (this.IsInlineFormat)
             {
                 return _qtiSectionRefId;
             }
-            else if (this.pAuffFsdXs || this.IsAppendedOutput)
+            else if (this.IsMultipleFormat || this.IsAppendedOutput)
             {
                 return claAssessment;
             }
@@ -247,7 +247,7 @@ namespace Export
                        StringTable.Get(7334), 0);
                 }
                 originalValue = value;
-                if (this.pAuffFsdXs || this.IsAppendedOutput)
+                if (this.IsMultipleFormat || this.IsAppendedOutput)
                 {
                     value = value.Replace(StringTable.Get(9582), StringTable.Get(1748));
                     value = value.Replace(StringTable.Get(1754), "");
@@ -266,7 +266,7 @@ namespace Export
                 value = Shared.Miscellenous.HttpUtility.ExtractUrlEncodedValue(value,
                    StringTable.Get(7334), 0);
                 value = Regex.Replace(value, StringTable.Get(48804), string.Empty);
-                if (this.pAuffFsdXs)
+                if (this.IsMultipleFormat)
                 {
                     return "";
                 }

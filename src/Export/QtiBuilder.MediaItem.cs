@@ -30,9 +30,9 @@ namespace Export
             string itemName = this.ExtractNodeValue(node, optionsNode, itemId);
             string label = this.rxmfxQ5tLY;
             // The label comes from rxmfxQ5tLY unless that is null or either of the flags
-            // pAuffFsdXs and rT5fKkoaBw is set. In those cases it is rebuilt from itemName, with a
+            // IsMultipleFormat and rT5fKkoaBw is set. In those cases it is rebuilt from itemName, with a
             // suffix added when e6lfImgDZU is true.
-            if (label == null || this.pAuffFsdXs || this.rT5fKkoaBw)
+            if (label == null || this.IsMultipleFormat || this.rT5fKkoaBw)
             {
                 label = itemName + (this.e6lfImgDZU ? StringTable.StringTable.dRxfdpXGkd(13078) : "");
             }
@@ -230,17 +230,17 @@ namespace Export
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, promptMarkup, titleMarkup, "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, true, false);
             }
-            // Both Wsuf1e3dwZ branches pass an empty body and an empty title, leaving only the
+            // Both IsInlineFormat branches pass an empty body and an empty title, leaving only the
             // link HTML and the anchor.
-            if (this.Wsuf1e3dwZ && this.e6lfImgDZU)
+            if (this.IsInlineFormat && this.e6lfImgDZU)
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, "", "", "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, false, false);
             }
-            if (this.Wsuf1e3dwZ)
+            if (this.IsInlineFormat)
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, emptyBody, emptyTitle, "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, false, false);
             }
-            if (this.pAuffFsdXs || this.rT5fKkoaBw)
+            if (this.IsMultipleFormat || this.rT5fKkoaBw)
             {
                 return "";
             }

@@ -271,7 +271,7 @@ namespace Export
 								index++;
 								break;
 							case 12:
-								if (this.pAuffFsdXs || this.IsAppendedOutput)
+								if (this.IsMultipleFormat || this.IsAppendedOutput)
 								{
 									returnString += this.FormatNodeOutput(child_Nodes.Item(i), index, originalSource);
 									index++;

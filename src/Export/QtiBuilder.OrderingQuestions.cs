@@ -16,7 +16,7 @@ namespace Export
 			string label = ExtractNodeValue(node, rootNode, identifier);
 
 			string template = BaseTemplate;
-			if (template == null || pAuffFsdXs || IsAppendedOutput)
+			if (template == null || IsMultipleFormat || IsAppendedOutput)
 				template = label + (EscapeValues ? StringTable.StringTable.dRxfdpXGkd(13078) : "");
 
 			string fullPath = prefix + template + StringTable.StringTable.dRxfdpXGkd(7968) + label;
@@ -148,11 +148,11 @@ namespace Export
 
 			if (IsBulkFormat)
 				return BuildItemMarkup(node, rootNode, identifier, basePath, template, label, fullPath, index, matchTable, responses, "", link, "", anchor, "", ReadNumericValue(node, rootNode), single, true, false);
-			if (Wsuf1e3dwZ && EscapeValues)
+			if (IsInlineFormat && EscapeValues)
 				return BuildItemMarkup(node, rootNode, identifier, basePath, template, label, fullPath, index, "", "", "", link, "", anchor, "", ReadNumericValue(node, rootNode), single, false, false);
-			if (Wsuf1e3dwZ)
+			if (IsInlineFormat)
 				return BuildItemMarkup(node, rootNode, identifier, basePath, template, label, fullPath, index, feedbackText, processing, "", link, "", anchor, "", ReadNumericValue(node, rootNode), single, false, false);
-			if (pAuffFsdXs)
+			if (IsMultipleFormat)
 				return StringTable.StringTable.dRxfdpXGkd(70656) + BuildItemMarkup(node, rootNode, "", basePath, template, label, fullPath, index, valueList, "", "", "", "", "", "", ReadNumericValue(node, rootNode), single, false, false);
 			if (IsAppendedOutput)
 				return StringTable.StringTable.dRxfdpXGkd(70682) + BuildItemMarkup(node, rootNode, "", basePath, template, label, fullPath, index, scriptList, "", "", "", "", "", "", ReadNumericValue(node, rootNode), single, false, false);
@@ -199,7 +199,7 @@ namespace Export
             if (IsBulkFormat)
                 return "";
 
-            if (Wsuf1e3dwZ) {
+            if (IsInlineFormat) {
 
                 string callTemplate;
 
@@ -208,7 +208,7 @@ namespace Export
                             "</xsl:apply-templates></xsl:template>";
                 return callTemplate;
             }
-            if (pAuffFsdXs || IsAppendedOutput)
+            if (IsMultipleFormat || IsAppendedOutput)
                 return "";
 
 

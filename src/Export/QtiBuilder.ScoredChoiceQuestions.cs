@@ -26,7 +26,7 @@ namespace Export
             string maxValue = itemNode.Attributes.GetNamedItem("maxvalue").Value;
             string itemName = ExtractNodeValue(itemNode, settingsNode, itemId);
             string baseName = BaseTemplate;
-            if (baseName == null || IsConditionsFormat || IsAppendedOutput)
+            if (baseName == null || IsMultipleFormat || IsAppendedOutput)
                 baseName = itemName + (EscapeValues ? "_" : "");
             string conditionKey = prefix + baseName + ",not" + itemName;
             string fullName = prefix + baseName;
@@ -57,7 +57,7 @@ namespace Export
                 feedbackIds.Add(GetFeedbackId(itemNode, settingsNode, rowIndex, "false", i * columnsPerAnswer + firstColumn + 1, encodeValues));
                 responses.Add("");
             }
-            if (!IsConditionsFormat && !IsAppendedOutput)
+            if (!IsMultipleFormat && !IsAppendedOutput)
             {
                 XmlNodeList feedbackNodes = itemNode.SelectSingleNode("matfeedback").ChildNodes;
                 for (int j = 0; j < feedbackNodes.Count; j++)
@@ -290,11 +290,11 @@ namespace Export
             {
                 return BuildWithOptions(itemNode, settingsNode, itemId, fullName, baseName, itemName, conditionKey, itemIndex, feedbackDeclaration, responsePairs, "", feedbackMarkup, emptyBlock, processingOptions, "", maxScore + "", true);
             }
-            else if (IsQtiFormat)
+            else if (IsInlineFormat)
             {
                 return BuildItemMarkup(itemNode, settingsNode, itemId, fullName, baseName, itemName, conditionKey, itemIndex, responseDeclaration, processingRules, "", feedbackMarkup, emptyBlock, processingOptions, "", maxScore + "", true, false, false);
             }
-            else if (IsConditionsFormat)
+            else if (IsMultipleFormat)
             {
                 return "<itemrule><![CDATA[" + BuildItemMarkup(itemNode, settingsNode, "CONDITIONS" + "_" + maxChoices + "_" + "_CHOICE_DE", fullName, baseName, itemName, conditionKey, itemIndex, conditionItems, "", "", "", "", "", "", maxScore + "", true, false, false);
             }

@@ -103,10 +103,10 @@ namespace Export {
             if (IsBulkFormat) {
                 return preAns;
             }
-            if (_useEssay) {
+            if (IsInlineFormat) {
                 return descImg;
             }
-            if (_useImageMap) {
+            if (IsMultipleFormat) {
                 return tabCaptions;
             }
             if (IsAppendedOutput) {

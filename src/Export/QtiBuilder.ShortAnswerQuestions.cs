@@ -50,7 +50,7 @@ namespace Export
 
 			string setPart = BaseTemplate;
 			
-			if (setPart == null || pAuffFsdXs || IsAppendedOutput)
+			if (setPart == null || IsMultipleFormat || IsAppendedOutput)
 			{
 				setPart = questionTypeName + (EscapeValues ? StringTable.StringTable.dRxfdpXGkd(13078) : "");
 			}				
@@ -217,11 +217,11 @@ namespace Export
 			{
 				return BuildItemMarkup(xn, typeNode, type, identifier, setPart, questionTypeName, identifierBase, count, wrongCommand, responseDeclarations, feedbackText, "", "", "", labeledCommand, ReadNumericValue(xn, typeNode), false, true, true);
 			}
-			else if (Wsuf1e3dwZ)
+			else if (IsInlineFormat)
 			{
 				return BuildItemMarkup(xn, typeNode, type, identifier, setPart, questionTypeName, identifierBase, count, correctCommand, responseType, feedbackText, "", "", "", labeledCommand, ReadNumericValue(xn, typeNode), false, false, true);
 			}
-			else if (pAuffFsdXs)
+			else if (IsMultipleFormat)
 			{
 				return StringTable.StringTable.dRxfdpXGkd(58396) + BuildItemMarkup(xn, typeNode, "", identifier, setPart, questionTypeName, identifierBase, count, identifiersExportText, "", "", "", "", "", "", ReadNumericValue(xn, typeNode), false, false, true);
 			}

@@ -66,7 +66,7 @@ namespace Export
                     return StringTable.GetString(58816) + prefix + answerStart + spaces + answerEnd + StringTable.GetString(23128);
                 }
 
-                if (Wsuf1e3dwZ)
+                if (IsInlineFormat)
                 {
                     if (EscapeValues)
                     {
@@ -98,7 +98,7 @@ namespace Export
             {
                 return StringTable.GetString(59896) + text + StringTable.GetString(59958) + prefix + StringTable.GetString(60026);
             }
-            if (Wsuf1e3dwZ)
+            if (IsInlineFormat)
             {
                 if (EscapeValues)
                 {
@@ -129,7 +129,7 @@ namespace Export
 
             string varValue = ExtractNodeValue(node, variableDocument, id);
             string correctAnswer = BaseTemplate;
-            if (correctAnswer == null || pAuffFsdXs || IsAppendedOutput)
+            if (correctAnswer == null || IsMultipleFormat || IsAppendedOutput)
             {
                 correctAnswer = varValue + (EscapeValues ? " " : "");
             }
@@ -185,11 +185,11 @@ namespace Export
             {
                 return BuildItemMarkup(node, variableDocument, id, pfalse, correctAnswer, varValue, ptrue, index, boxedEntry, "", "", "", "", "", "", ReadNumericValue(node, variableDocument), false, shuffle, false);
             }
-            if (Wsuf1e3dwZ)
+            if (IsInlineFormat)
             {
                 return BuildItemMarkup(node, variableDocument, id, pfalse, correctAnswer, varValue, ptrue, index, inlineEntry, "", "", "", "", "", "", ReadNumericValue(node, variableDocument), false, false, false);
             }
-            if (pAuffFsdXs)
+            if (IsMultipleFormat)
             {
                 return StringTable.GetString(61184) + BuildItemMarkup(node, variableDocument, "", pfalse, correctAnswer, varValue, ptrue, index, extendedEntry, "", "", "", "", "", "", ReadNumericValue(node, variableDocument), false, false, false);
             }
@@ -207,14 +207,14 @@ namespace Export
             string id = node.Attributes["id"].Value;
             string varValue = ExtractNodeValue(node, variableDocument, id);
             string correctAnswer = BaseTemplate;
-            if (correctAnswer == null || pAuffFsdXs || IsAppendedOutput)
+            if (correctAnswer == null || IsMultipleFormat || IsAppendedOutput)
             {
                 correctAnswer = varValue + (EscapeValues ? " " : "");
             }
             string ptrue = prefix + correctAnswer + "; " + varValue;
             string pfalse = prefix + correctAnswer;
 
-            if (pAuffFsdXs)
+            if (IsMultipleFormat)
             {
                 return StringTable.GetString(61242) + BuildItemMarkupCore(node, variableDocument, "", pfalse, correctAnswer, varValue, ptrue, index, "", "", "", "", "", "", "", StringTable.GetString(20160), false, false, false, true);
             }
@@ -239,7 +239,7 @@ namespace Export
             string variableKey = node.Attributes.GetNamedItem("variableKey").Value;
             string varValue = ExtractNodeValue(node, variableDocument, id);
             string correctAnswer = BaseTemplate;
-            if (correctAnswer == null || pAuffFsdXs || IsAppendedOutput)
+            if (correctAnswer == null || IsMultipleFormat || IsAppendedOutput)
             {
                 correctAnswer = varValue + (EscapeValues ? " " : "");
             }

@@ -49,9 +49,9 @@ namespace Export
 		private System.Collections.ArrayList HeadElements;
 		private bool isQuestionWriterTracker;
 		private bool IsBulkFormat;
-		private bool useRebuild;
+		private bool IsInlineFormat;
 		private bool EscapeValues;
-		private bool replacePass;
+		private bool IsMultipleFormat;
 		private bool IsAppendedOutput;
 		private string headerText;
 		private string footerText;

@@ -22,7 +22,7 @@ namespace Export
 			string strUniqueID = this.ExtractNodeValue(node, nodeToolType, strToolTypeCategoryID);
 
 			string strQustionIdentifier = this.BaseTemplate;
-			if (strQustionIdentifier == null || this.m_bDisableActForJQ || this.IsAppendedOutput)
+			if (strQustionIdentifier == null || this.IsMultipleFormat || this.IsAppendedOutput)
 			{
 				strQustionIdentifier = strUniqueID + (EscapeValues ? "_PCI" : "");
 			}
@@ -355,17 +355,17 @@ namespace Export
 				return this.BuildItemMarkup(node, nodeToolType, strToolTypeCategoryID, strResponseIdentifier, strQustionIdentifier, strUniqueID, strFileResourceID, index,
 					strBulkBody, strResponseProcessing, "", strLinkMarkup, "", strLinkText, "", this.ReadNumericValue(node, nodeToolType), bScored, true, false);
 			}
-			if (m_bSplitOutput && EscapeValues)
+			if (IsInlineFormat && EscapeValues)
 			{
 				return this.BuildItemMarkup(node, nodeToolType, strToolTypeCategoryID, strResponseIdentifier, strQustionIdentifier, strUniqueID, strFileResourceID, index,
 					"", "", "", strLinkMarkup, "", strLinkText, "", this.ReadNumericValue(node, nodeToolType), bScored, false, false);
 			}
-			if (m_bSplitOutput)
+			if (IsInlineFormat)
 			{
 				return this.BuildItemMarkup(node, nodeToolType, strToolTypeCategoryID, strResponseIdentifier, strQustionIdentifier, strUniqueID, strFileResourceID, index,
 					strSplitResponses, strSplitProcessing, "", strLinkMarkup, "", strLinkText, "", this.ReadNumericValue(node, nodeToolType), bScored, false, false);
 			}
-			if (m_bDisableActForJQ)
+			if (IsMultipleFormat)
 			{
 				return Strings.GetString(66674) + this.BuildItemMarkup(node, nodeToolType, "", strResponseIdentifier, strQustionIdentifier, strUniqueID, strFileResourceID, index,
 					strPreviewRows, "", "", "", "", "", "", this.ReadNumericValue(node, nodeToolType), bScored, false, false);

@@ -229,14 +229,14 @@ namespace Export
                 return bulkText;
             }
 
-            if (pAuffFsdXs || IsAppendedOutput)
+            if (IsMultipleFormat || IsAppendedOutput)
             {
                 string appendedText = "";
                 appendedText += BuildNodeContent(node, location + identName + StringTable.Get(7968));
                 return appendedText;
             }
 
-            if (Wsuf1e3dwZ)
+            if (IsInlineFormat)
             {
                 string plainText = StringTable.Get(41034) + identName + StringTable.Get(41070) + itemValue + StringTable.Get(41092);
                 plainText += questionTimerSeconds > 0 ? string.Format(StringTable.Get(41104), questionTimerSeconds) : "";
