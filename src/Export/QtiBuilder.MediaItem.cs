@@ -1,8 +1,8 @@
 /*
  * Builds two variants of one media question's markup, a player version and a link version, and
  * returns one wrapped item for the current export mode. Settings come from the options element of
- * the document in vrBIEO3XYC and from helper readers. Scripts the media type needs are recorded in
- * the shared QvaIyGoZtB collection, so repeated calls add each entry once. The answer choices are
+ * the document in xmlDocument and from helper readers. Scripts the media type needs are recorded in
+ * the shared HeadElements collection, so repeated calls add each entry once. The answer choices are
  * appended to both variants. Flags on the instance then choose which variant, if any, goes to
  * BuildItemMarkup.
  */
@@ -22,19 +22,19 @@ namespace Export
     {
         private string BuildMediaItem(XmlNode node, int index, string path, string mode)
         {
-            XmlNode optionsNode = this.vrBIEO3XYC.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
+            XmlNode optionsNode = this.xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
             string itemId = node.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
             string requiredAttribute = node.Attributes.GetNamedItem(StringTable.StringTable.dRxfdpXGkd(1914)).Value;
             // itemId must be read first because ExtractNodeValue takes it, and itemName then feeds
             // the label, both paths, the title and the prompt.
             string itemName = this.ExtractNodeValue(node, optionsNode, itemId);
-            string label = this.rxmfxQ5tLY;
-            // The label comes from rxmfxQ5tLY unless that is null or either of the flags
-            // IsMultipleFormat and rT5fKkoaBw is set. In those cases it is rebuilt from itemName, with a
-            // suffix added when e6lfImgDZU is true.
-            if (label == null || this.IsMultipleFormat || this.rT5fKkoaBw)
+            string label = this.BaseTemplate;
+            // The label comes from BaseTemplate unless that is null or either of the flags
+            // IsMultipleFormat and IsAppendedOutput is set. In those cases it is rebuilt from itemName, with a
+            // suffix added when EscapeValues is true.
+            if (label == null || this.IsMultipleFormat || this.IsAppendedOutput)
             {
-                label = itemName + (this.e6lfImgDZU ? StringTable.StringTable.dRxfdpXGkd(13078) : "");
+                label = itemName + (this.EscapeValues ? StringTable.StringTable.dRxfdpXGkd(13078) : "");
             }
             // fullPath appends a separator and itemName to basePath. For example, path "out/" and
             // label "Q1" give basePath "out/Q1", and fullPath is that plus the separator and "Q1".
@@ -114,19 +114,19 @@ namespace Export
                 // Insert(0) puts this script ahead of everything already recorded, while the other
                 // scripts are appended at the end. The Contains check stops repeated items from
                 // adding the same entry twice.
-                if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(66948)) && !this.QvaIyGoZtB.Contains(StringTable.StringTable.dRxfdpXGkd(20674)))
+                if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(66948)) && !this.HeadElements.Contains(StringTable.StringTable.dRxfdpXGkd(20674)))
                 {
-                    this.QvaIyGoZtB.Insert(0, StringTable.StringTable.dRxfdpXGkd(20674));
+                    this.HeadElements.Insert(0, StringTable.StringTable.dRxfdpXGkd(20674));
                 }
-                if ((mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(66964)) || mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(67034))) && !this.QvaIyGoZtB.Contains(StringTable.StringTable.dRxfdpXGkd(67080)))
+                if ((mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(66964)) || mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(67034))) && !this.HeadElements.Contains(StringTable.StringTable.dRxfdpXGkd(67080)))
                 {
-                    this.QvaIyGoZtB.Add(StringTable.StringTable.dRxfdpXGkd(67080));
+                    this.HeadElements.Add(StringTable.StringTable.dRxfdpXGkd(67080));
                 }
                 // The media file itself is recorded with a prefix only when it is not the fixed
                 // file chosen for the special mode.
-                if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(67144)) && !mediaFile.EndsWith(StringTable.StringTable.dRxfdpXGkd(66736)) && !this.QvaIyGoZtB.Contains(StringTable.StringTable.dRxfdpXGkd(3980) + mediaFile))
+                if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(67144)) && !mediaFile.EndsWith(StringTable.StringTable.dRxfdpXGkd(66736)) && !this.HeadElements.Contains(StringTable.StringTable.dRxfdpXGkd(3980) + mediaFile))
                 {
-                    this.QvaIyGoZtB.Add(StringTable.StringTable.dRxfdpXGkd(3980) + mediaFile);
+                    this.HeadElements.Add(StringTable.StringTable.dRxfdpXGkd(3980) + mediaFile);
                 }
                 string previousMarkup = playerMarkup;
                 // previousMarkup is always empty here, so the player variant starts fresh on every
@@ -224,15 +224,15 @@ namespace Export
             string promptMarkup = StringTable.StringTable.dRxfdpXGkd(67832) + itemName + StringTable.StringTable.dRxfdpXGkd(67904);
             string emptyTitle = "";
             bool enabled = true;
-            // The branches are checked in order, and iJUfZsg3cx takes priority over every other
+            // The branches are checked in order, and IsBulkFormat takes priority over every other
             // flag. It still uses the link HTML, but with the prompt and title.
-            if (this.iJUfZsg3cx)
+            if (this.IsBulkFormat)
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, promptMarkup, titleMarkup, "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, true, false);
             }
             // Both IsInlineFormat branches pass an empty body and an empty title, leaving only the
             // link HTML and the anchor.
-            if (this.IsInlineFormat && this.e6lfImgDZU)
+            if (this.IsInlineFormat && this.EscapeValues)
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, "", "", "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, false, false);
             }
@@ -240,7 +240,7 @@ namespace Export
             {
                 return this.BuildItemMarkup(node, optionsNode, itemId, basePath, label, itemName, fullPath, index, emptyBody, emptyTitle, "", linkHtml, "", anchor, "", this.ReadNumericValue(node, optionsNode), enabled, false, false);
             }
-            if (this.IsMultipleFormat || this.rT5fKkoaBw)
+            if (this.IsMultipleFormat || this.IsAppendedOutput)
             {
                 return "";
             }

@@ -152,10 +152,10 @@ namespace Export
             }
             try
             {
-                this.Q5LIwCtapa = this.U7OIa4ODpk(dataNode, 539, true);
-                if ((this.Q5LIwCtapa != null) && (this.Q5LIwCtapa != ""))
+                this.thirdOption = this.U7OIa4ODpk(dataNode, 539, true);
+                if ((this.thirdOption != null) && (this.thirdOption != ""))
                 {
-                    writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79786) + this.Q5LIwCtapa + StringTable.StringTable.dRxfdpXGkd(79540));
+                    writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79786) + this.thirdOption + StringTable.StringTable.dRxfdpXGkd(79540));
                 }
             }
             catch (Exception)
