@@ -22,22 +22,22 @@ namespace Export
 			bool hasMedia = false;
 			if (!Shared.Miscellenous.Utilities.IsBasicLicense())
 			{
-				hasMedia = hJXI9bdata(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0).Length > 0;
+				hasMedia = GetInheritedValue(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0).Length > 0;
 			}
 			int mediaSize = 80;
 			try
 			{
-				mediaSize = System.Convert.ToInt32(nQuIoQhZ2C(settingsNode, 426, false, encodeValues));
+				mediaSize = System.Convert.ToInt32(GetEncodedValue(settingsNode, 426, false, encodeValues));
 			}
 			catch
 			{
 			}
 			string mediaFile = "";
-			bool silentMode = Ga6Ik0yetg(settingsNode, 412, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970));
+			bool silentMode = ReadSettingValue(settingsNode, 412, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970));
 			string mediaMarkup = "";
 			if (hasMedia)
 			{
-				mediaFile = eqdI0IQW80(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+				mediaFile = GetInheritedRawValue(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0);
 				if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(43254)))
 				{
 					mediaMarkup += StringTable.StringTable.dRxfdpXGkd(43266) + EscapeAttribute(mediaFile) + StringTable.StringTable.dRxfdpXGkd(43364);
@@ -61,13 +61,13 @@ namespace Export
 					}
 				}
 			}
-			string title = nQuIoQhZ2C(settingsNode, 25, false, encodeValues);
+			string title = GetEncodedValue(settingsNode, 25, false, encodeValues);
 			string typeText = xNpIL63oRq(itemNode, settingsNode, 340, encodeValues);
 			string bulkText = gOaIbWxS24(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 			string secondText = mk0I47dgOG(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
-			string identifier = lm0IGmma3N(eqdI0IQW80(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0));
+			string identifier = lm0IGmma3N(GetInheritedRawValue(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0));
 			identifier += idSuffix;
-			bool shuffle = Ga6Ik0yetg(settingsNode, 414, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970));
+			bool shuffle = ReadSettingValue(settingsNode, 414, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970));
 			if (!shuffle && RetryCount < 2)
 			{
 				markup += StringTable.StringTable.dRxfdpXGkd(17460) + title + StringTable.StringTable.dRxfdpXGkd(43564);
@@ -76,13 +76,13 @@ namespace Export
 			bool hasFeedback = true;
 			if (!Shared.Miscellenous.Utilities.IsBasicLicense()) // check license info
 			{
-				hasFeedback = bool.Parse(Ga6Ik0yetg(settingsNode, 353, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
+				hasFeedback = bool.Parse(ReadSettingValue(settingsNode, 353, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
 			}
 			if (hasFeedback)
 			{
-				string comment = nQuIoQhZ2C(settingsNode, 382, false, encodeValues);
+				string comment = GetEncodedValue(settingsNode, 382, false, encodeValues);
 				string commentIndex = jm3Itj0U8u(settingsNode, 382, false, encodeValues);
-				string feedback = nQuIoQhZ2C(settingsNode, 383, false, encodeValues);
+				string feedback = GetEncodedValue(settingsNode, 383, false, encodeValues);
 				string feedbackIndex = jm3Itj0U8u(settingsNode, 383, false, encodeValues);
 				string modeValue = StringTable.StringTable.dRxfdpXGkd(43636);
 				if (!shuffle)
@@ -109,7 +109,7 @@ namespace Export
 			string mediaBlock = "";
 			if (hasMedia && !silentMode && mediaMarkup.Length == 0)
 			{
-				string caption = nQuIoQhZ2C(settingsNode, 600, false, encodeValues);
+				string caption = GetEncodedValue(settingsNode, 600, false, encodeValues);
 				string playerValue = StringTable.StringTable.dRxfdpXGkd(44096);
 				if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(15108)))
 				{
@@ -132,7 +132,7 @@ namespace Export
 			{
 				if (silentMode)
 				{
-					mediaFile = eqdI0IQW80(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+					mediaFile = GetInheritedRawValue(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0);
 					mediaBlock += StringTable.StringTable.dRxfdpXGkd(45066) + EscapeAttribute(mediaFile) + StringTable.StringTable.dRxfdpXGkd(14930) + mediaSize + StringTable.StringTable.dRxfdpXGkd(15054);
 					if (mediaFile.ToLower().EndsWith(StringTable.StringTable.dRxfdpXGkd(15108)) &&
 						!HeadElements.Contains(StringTable.StringTable.dRxfdpXGkd(15120)))
@@ -293,8 +293,8 @@ namespace Export
 		{
 			string result = "";
 			string mode = StringTable.StringTable.dRxfdpXGkd(41216);
-			bool hasMedia = hJXI9bdata(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0).Length > 0;
-			bool silentMode = Ga6Ik0yetg(settingsNode, 412, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970)) ||
+			bool hasMedia = GetInheritedValue(itemNode, settingsNode, 341, StringTable.StringTable.dRxfdpXGkd(7334), 0).Length > 0;
+			bool silentMode = ReadSettingValue(settingsNode, 412, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970)) ||
 				BaseTemplate != null;
 			if (hasMedia && !silentMode)
 			{
@@ -317,11 +317,11 @@ namespace Export
 			bool present = true;
 			if (!Shared.Miscellenous.Utilities.IsBasicLicense()) // check license info
 			{
-				present = bool.Parse(Ga6Ik0yetg(settingsNode, 352, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
+				present = bool.Parse(ReadSettingValue(settingsNode, 352, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
 			}
 			if (present)
 			{
-				string text = nQuIoQhZ2C(settingsNode, 381, false, encodeValues);
+				string text = GetEncodedValue(settingsNode, 381, false, encodeValues);
 				result = jm3Itj0U8u(settingsNode, 381, false, encodeValues);
 				if (IsBulkFormat)
 				{
@@ -340,7 +340,7 @@ namespace Export
 			string value = StringTable.StringTable.dRxfdpXGkd(46440);
 			if (!Shared.Miscellenous.Utilities.IsBasicLicense())
 			{
-				value = X3OIh6F8uF(itemNode, settingsNode, 345);
+				value = GetItemSetting(itemNode, settingsNode, 345);
 				try
 				{
 					double.Parse(value);

@@ -46,7 +46,7 @@ namespace Export
             {
                 // In the mode tested below, the media file read here is replaced by a fixed name.
                 // That name is excluded again when scripts are recorded further down.
-                string mediaFile = this.hJXI9bdata(node, optionsNode, 550, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string mediaFile = this.GetInheritedValue(node, optionsNode, 550, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (mode == StringTable.StringTable.dRxfdpXGkd(18760))
                 {
                     mediaFile = StringTable.StringTable.dRxfdpXGkd(66736);
@@ -71,16 +71,16 @@ namespace Export
                 {
                     // Each setting is lowercased before the comparison, so a mixed-case value
                     // still matches a lowercase entry.
-                    bool firstSetting = this.sRDImnu64c(optionsNode, 363, false).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
-                    bool secondSetting = this.Ga6Ik0yetg(optionsNode, 503, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
+                    bool firstSetting = this.ReadProperty(optionsNode, 363, false).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
+                    bool secondSetting = this.ReadSettingValue(optionsNode, 503, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
                     int count = 0;
                     // The same setting is read at index 0 as an on/off flag and at index 1 as the
                     // count. When the flag is off, count stays 0. When the count text is not
                     // numeric, int.Parse throws and the catch below passes the error on.
-                    bool hasCount = this.Ga6Ik0yetg(optionsNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
+                    bool hasCount = this.ReadSettingValue(optionsNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092));
                     if (hasCount)
                     {
-                        count = int.Parse(this.Ga6Ik0yetg(optionsNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
+                        count = int.Parse(this.ReadSettingValue(optionsNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
                     }
                     // Concatenating the booleans as objects writes "True" or "False", so the
                     // receiving side has to accept that capitalization.
@@ -96,9 +96,9 @@ namespace Export
                     int paramIndex = 0;
                     // Entries are read at indexes 0, 1, 2 and so on, and reading stops at the
                     // first null or empty value. A gap therefore hides every later entry.
-                    while (this.eqdI0IQW80(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex) != null && this.eqdI0IQW80(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex) != "")
+                    while (this.GetInheritedRawValue(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex) != null && this.GetInheritedRawValue(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex) != "")
                     {
-                        string encodedValue = HttpUtility.UrlEncode(this.eqdI0IQW80(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex));
+                        string encodedValue = HttpUtility.UrlEncode(this.GetInheritedRawValue(node, optionsNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), paramIndex));
                         encodedValue = encodedValue.Replace(StringTable.StringTable.dRxfdpXGkd(57716), StringTable.StringTable.dRxfdpXGkd(57722));
                         parameters = string.Concat(new object[]
                         {

@@ -31,8 +31,8 @@ namespace Export
 			string valueList = "";
 			string scriptList = "";
 
-			for (; hJXI9bdata(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count) != null
-				&& hJXI9bdata(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count) != ""; count++) {
+			for (; GetInheritedValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count) != null
+				&& GetInheritedValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count) != ""; count++) {
 				choices.Add(StringTable.StringTable.dRxfdpXGkd(68028) + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(68078)
 					+ nMtIrMUTyu(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count, encodeValues)
 					+ StringTable.StringTable.dRxfdpXGkd(68228));
@@ -43,10 +43,10 @@ namespace Export
 				matches.Add(gOaIbWxS24(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count, encodeValues));
 				letters = letters + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(43240);
 				valueList = valueList + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(51128)
-					+ lm0IGmma3N(eqdI0IQW80(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count))
+					+ lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count))
 					+ StringTable.StringTable.dRxfdpXGkd(9582);
 				scriptList = scriptList + StringTable.StringTable.dRxfdpXGkd(68450)
-					+ EdqICgFqwD(lm0IGmma3N(eqdI0IQW80(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
+					+ EdqICgFqwD(lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
 					+ StringTable.StringTable.dRxfdpXGkd(43240) + Bp7IYALqBN() + StringTable.StringTable.dRxfdpXGkd(68464);
 			}
 
@@ -112,7 +112,7 @@ namespace Export
 			string anchor = StringTable.StringTable.dRxfdpXGkd(51632) + identifier + StringTable.StringTable.dRxfdpXGkd(70450);
 			string cardinality = StringTable.StringTable.dRxfdpXGkd(70520);
 			bool single = true;
-			if (Ga6Ik0yetg(rootNode, 493, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970))) {
+			if (ReadSettingValue(rootNode, 493, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970))) {
 				cardinality = StringTable.StringTable.dRxfdpXGkd(70576);
 				single = false;
 				scriptList = StringTable.StringTable.dRxfdpXGkd(49586) + scriptList;

@@ -23,7 +23,7 @@ namespace Export
             writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(72150));
             writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(72300));
             writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(72386));
-            string lf = this.Ga6Ik0yetg(dataNode, 0x265, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+            string lf = this.ReadSettingValue(dataNode, 0x265, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
             if (lf.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
             {
                 writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(72448));
@@ -34,22 +34,22 @@ namespace Export
                 writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(73246));
                 writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(73354));
             }
-            string svM = this.Ga6Ik0yetg(dataNode, 0x1a5, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+            string svM = this.ReadSettingValue(dataNode, 0x1a5, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
             if (svM.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
             {
-                writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(78806) + this.Ga6Ik0yetg(dataNode, 0x1a5, false, StringTable.StringTable.dRxfdpXGkd(7334), 1) + StringTable.StringTable.dRxfdpXGkd(78912));
+                writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(78806) + this.ReadSettingValue(dataNode, 0x1a5, false, StringTable.StringTable.dRxfdpXGkd(7334), 1) + StringTable.StringTable.dRxfdpXGkd(78912));
             }
-            string lss = this.Ga6Ik0yetg(dataNode, 0x1a6, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+            string lss = this.ReadSettingValue(dataNode, 0x1a6, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
             if (lss.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
             {
-                writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(78922) + this.Ga6Ik0yetg(dataNode, 0x1a6, false, StringTable.StringTable.dRxfdpXGkd(7334), 1) + StringTable.StringTable.dRxfdpXGkd(78912));
+                writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(78922) + this.ReadSettingValue(dataNode, 0x1a6, false, StringTable.StringTable.dRxfdpXGkd(7334), 1) + StringTable.StringTable.dRxfdpXGkd(78912));
             }
             try
             {
-                string str3 = this.Ga6Ik0yetg(dataNode, 0x1f3, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str3 = this.ReadSettingValue(dataNode, 0x1f3, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str3.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    int minutes = int.Parse(this.Ga6Ik0yetg(dataNode, 0x1f3, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
+                    int minutes = int.Parse(this.ReadSettingValue(dataNode, 0x1f3, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(78972) + minutes + StringTable.StringTable.dRxfdpXGkd(79074));
                 }
             }
@@ -58,10 +58,10 @@ namespace Export
             }
             try
             {
-                string str5 = this.Ga6Ik0yetg(dataNode, 0x214, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str5 = this.ReadSettingValue(dataNode, 0x214, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str5.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    string str6 = this.Ga6Ik0yetg(dataNode, 0x214, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
+                    string str6 = this.ReadSettingValue(dataNode, 0x214, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79088) + str6 + StringTable.StringTable.dRxfdpXGkd(78912));
                 }
             }
@@ -70,10 +70,10 @@ namespace Export
             }
             try
             {
-                string str7 = this.Ga6Ik0yetg(dataNode, 500, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str7 = this.ReadSettingValue(dataNode, 500, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str7.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    int num2 = int.Parse(this.Ga6Ik0yetg(dataNode, 500, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
+                    int num2 = int.Parse(this.ReadSettingValue(dataNode, 500, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79182) + num2 + StringTable.StringTable.dRxfdpXGkd(79074));
                 }
             }
@@ -82,10 +82,10 @@ namespace Export
             }
             try
             {
-                string str8 = this.Ga6Ik0yetg(dataNode, 533, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str8 = this.ReadSettingValue(dataNode, 533, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str8.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    string str9 = this.Ga6Ik0yetg(dataNode, 533, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
+                    string str9 = this.ReadSettingValue(dataNode, 533, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79228) + str9 + StringTable.StringTable.dRxfdpXGkd(78912));
                 }
             }
@@ -95,7 +95,7 @@ namespace Export
             bool flag = false;
             try
             {
-                flag = bool.Parse(this.Ga6Ik0yetg(dataNode, 0x200, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
+                flag = bool.Parse(this.ReadSettingValue(dataNode, 0x200, false, StringTable.StringTable.dRxfdpXGkd(7334), 0));
                 if (flag)
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79266));
@@ -106,10 +106,10 @@ namespace Export
             }
             try
             {
-                string str13 = this.Ga6Ik0yetg(dataNode, 534, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str13 = this.ReadSettingValue(dataNode, 534, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str13.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    string str14 = this.Ga6Ik0yetg(dataNode, 534, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
+                    string str14 = this.ReadSettingValue(dataNode, 534, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79324) + str14 + StringTable.StringTable.dRxfdpXGkd(78912));
                 }
             }
@@ -118,10 +118,10 @@ namespace Export
             }
             try
             {
-                string str15 = this.Ga6Ik0yetg(dataNode, 535, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+                string str15 = this.ReadSettingValue(dataNode, 535, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
                 if (str15.ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
                 {
-                    string str16 = this.Ga6Ik0yetg(dataNode, 535, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
+                    string str16 = this.ReadSettingValue(dataNode, 535, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79376) + str16 + StringTable.StringTable.dRxfdpXGkd(78912));
                 }
             }
@@ -130,7 +130,7 @@ namespace Export
             }
             try
             {
-                this.firstOption = this.U7OIa4ODpk(dataNode, 537, true);
+                this.firstOption = this.GetPatternValue(dataNode, 537, true);
                 if ((this.firstOption != null) && (this.firstOption != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79432) + this.firstOption + StringTable.StringTable.dRxfdpXGkd(79540));
@@ -141,7 +141,7 @@ namespace Export
             }
             try
             {
-                this.labelText = this.U7OIa4ODpk(dataNode, 538, true);
+                this.labelText = this.GetPatternValue(dataNode, 538, true);
                 if ((this.labelText != null) && (this.labelText != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79644) + this.labelText + StringTable.StringTable.dRxfdpXGkd(79752));
@@ -152,7 +152,7 @@ namespace Export
             }
             try
             {
-                this.thirdOption = this.U7OIa4ODpk(dataNode, 539, true);
+                this.thirdOption = this.GetPatternValue(dataNode, 539, true);
                 if ((this.thirdOption != null) && (this.thirdOption != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79786) + this.thirdOption + StringTable.StringTable.dRxfdpXGkd(79540));
@@ -163,7 +163,7 @@ namespace Export
             }
             try
             {
-                this.fourthOption = this.U7OIa4ODpk(dataNode, 540, true);
+                this.fourthOption = this.GetPatternValue(dataNode, 540, true);
                 if ((this.fourthOption != null) && (this.fourthOption != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(79898) + this.fourthOption + StringTable.StringTable.dRxfdpXGkd(80010));
@@ -174,7 +174,7 @@ namespace Export
             }
             try
             {
-                this.fifthOption = this.U7OIa4ODpk(dataNode, 541, true);
+                this.fifthOption = this.GetPatternValue(dataNode, 541, true);
                 if ((this.fifthOption != null) && (this.fifthOption != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(80046) + this.fifthOption + StringTable.StringTable.dRxfdpXGkd(79540));
@@ -187,7 +187,7 @@ namespace Export
             writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(80352));
             try
             {
-                string str18 = this.U7OIa4ODpk(dataNode, 491, true);
+                string str18 = this.GetPatternValue(dataNode, 491, true);
                 if ((str18 != "") && (str18 != null))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(80542) + str18 + StringTable.StringTable.dRxfdpXGkd(80794));
@@ -199,7 +199,7 @@ namespace Export
             }
             try
             {
-                string str19 = this.U7OIa4ODpk(dataNode, 0x26f, true);
+                string str19 = this.GetPatternValue(dataNode, 0x26f, true);
                 if ((str19 != "") && (str19 != null))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(81264) + str19 + StringTable.StringTable.dRxfdpXGkd(81480));
@@ -210,7 +210,7 @@ namespace Export
             }
             try
             {
-                string str20 = this.U7OIa4ODpk(dataNode, 492, true);
+                string str20 = this.GetPatternValue(dataNode, 492, true);
                 if ((str20 != null) && (str20 != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(81628) + str20 + StringTable.StringTable.dRxfdpXGkd(81828));
@@ -221,7 +221,7 @@ namespace Export
             }
             try
             {
-                string str21 = this.U7OIa4ODpk(dataNode, 0x218, true);
+                string str21 = this.GetPatternValue(dataNode, 0x218, true);
                 if ((str21 != null) && (str21 != ""))
                 {
                     writer.WriteLine(StringTable.StringTable.dRxfdpXGkd(81842) + str21 + StringTable.StringTable.dRxfdpXGkd(81828));
@@ -232,7 +232,7 @@ namespace Export
             }
             try
             {
-                string str22 = this.U7OIa4ODpk(dataNode, 0x237, true);
+                string str22 = this.GetPatternValue(dataNode, 0x237, true);
                 writer.WriteLine(str22);
             }
             catch (Exception)

@@ -58,11 +58,11 @@ namespace Export
 			string identifierBase = prefix + setPart + StringTable.StringTable.dRxfdpXGkd(7968) + questionTypeName;
 			string identifier = prefix + setPart;
 
-			string checkAnswers = nQuIoQhZ2C(typeNode, 377, false, encodeValues);
+			string checkAnswers = GetEncodedValue(typeNode, 377, false, encodeValues);
 			string respondWrong = y0wIO5v0l6(typeNode, 377, false, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 			string respondCorrect = jU0IRfnjTJ(typeNode, 377, false, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
-			string weighting = Ga6Ik0yetg(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
-			string scoring = Ga6Ik0yetg(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
+			string weighting = ReadSettingValue(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
+			string scoring = ReadSettingValue(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
 			string answerOrder = lm0IGmma3N(xNpIL63oRq(xn, typeNode, 340, encodeValues));
 			string answerOrderText = mk0I47dgOG(xn, typeNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 
@@ -71,7 +71,7 @@ namespace Export
 			string identifiersExportText = "";
 			string choicesExportText = "";
 			string responseBaseType = StringTable.StringTable.dRxfdpXGkd(56916);
-			if (sRDImnu64c(typeNode, 363, false).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
+			if (ReadProperty(typeNode, 363, false).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
 			{
 				responseBaseType = StringTable.StringTable.dRxfdpXGkd(56932);
 			}
@@ -80,9 +80,9 @@ namespace Export
 			string responseDeclarations = StringTable.StringTable.dRxfdpXGkd(56950);
 			int x = 0;
 			
-			for (; hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
+			for (; GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
 			{
-				responseDeclarations = responseDeclarations + StringTable.StringTable.dRxfdpXGkd(57050) + responseBaseType + StringTable.StringTable.dRxfdpXGkd(57086) + identifierBase + StringTable.StringTable.dRxfdpXGkd(51522) + hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) + StringTable.StringTable.dRxfdpXGkd(47228);
+				responseDeclarations = responseDeclarations + StringTable.StringTable.dRxfdpXGkd(57050) + responseBaseType + StringTable.StringTable.dRxfdpXGkd(57086) + identifierBase + StringTable.StringTable.dRxfdpXGkd(51522) + GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) + StringTable.StringTable.dRxfdpXGkd(47228);
 
 				if (EscapeValues)
 				{
@@ -93,7 +93,7 @@ namespace Export
 					responseType += StringTable.StringTable.dRxfdpXGkd(32648);
 				}				
 
-				responseType = responseType + StringTable.StringTable.dRxfdpXGkd(57184) + responseBaseType + StringTable.StringTable.dRxfdpXGkd(57086) + questionTypeName + StringTable.StringTable.dRxfdpXGkd(51522) + hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) + StringTable.StringTable.dRxfdpXGkd(57248) + type + StringTable.StringTable.dRxfdpXGkd(54080) + ReadNumericValue(xn, typeNode) + StringTable.StringTable.dRxfdpXGkd(48526);
+				responseType = responseType + StringTable.StringTable.dRxfdpXGkd(57184) + responseBaseType + StringTable.StringTable.dRxfdpXGkd(57086) + questionTypeName + StringTable.StringTable.dRxfdpXGkd(51522) + GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) + StringTable.StringTable.dRxfdpXGkd(57248) + type + StringTable.StringTable.dRxfdpXGkd(54080) + ReadNumericValue(xn, typeNode) + StringTable.StringTable.dRxfdpXGkd(48526);
 
 				if (!EscapeValues)
 					responseType = responseType + StringTable.StringTable.dRxfdpXGkd(53428) + type + StringTable.StringTable.dRxfdpXGkd(19268);
@@ -115,11 +115,11 @@ namespace Export
 
 			if (Shared.Miscellenous.Utilities.IsProfessionalLicense())
 			{
-				if (Ga6Ik0yetg(typeNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
+				if (ReadSettingValue(typeNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
 					isTableInharmonic = true;
-				if (Ga6Ik0yetg(typeNode, 503, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
+				if (ReadSettingValue(typeNode, 503, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(2092)))
 					unknownLabelType = true;
-				seriesCount = Int32.Parse(Ga6Ik0yetg(typeNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
+				seriesCount = Int32.Parse(ReadSettingValue(typeNode, 502, false, StringTable.StringTable.dRxfdpXGkd(7334), 1));
 			}
 			} catch (Exception) 
 			{}
@@ -131,9 +131,9 @@ namespace Export
 				string jsonText = "";
 				x = 0;
 
-				for (; eqdI0IQW80(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && eqdI0IQW80(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
+				for (; GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
 				{
-					string asString = Shared.Miscellenous.HttpUtility.UrlEncode(eqdI0IQW80(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
+					string asString = Shared.Miscellenous.HttpUtility.UrlEncode(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
 
 					asString = asString.Replace(StringTable.StringTable.dRxfdpXGkd(57716), StringTable.StringTable.dRxfdpXGkd(57722));
 
@@ -159,7 +159,7 @@ namespace Export
 				responseDeclarations = StringTable.StringTable.dRxfdpXGkd(57822) + type + StringTable.StringTable.dRxfdpXGkd(57920) + shuffle + StringTable.StringTable.dRxfdpXGkd(57086) + questionTypeName + StringTable.StringTable.dRxfdpXGkd(57944) + jsonText + StringTable.StringTable.dRxfdpXGkd(57982) + seriesCount + StringTable.StringTable.dRxfdpXGkd(16856) + ReadNumericValue(xn, typeNode) + StringTable.StringTable.dRxfdpXGkd(56078);
 			}
 
-			string labels = nQuIoQhZ2C(typeNode, 379, false, encodeValues);
+			string labels = GetEncodedValue(typeNode, 379, false, encodeValues);
 
 			x = 0;
 			string choices = "";
@@ -168,7 +168,7 @@ namespace Export
 			int maxLength = 20;
 			object obj;
 			object[] objArray;
-			for (; hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
+			for (; GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != null && GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x) != ""; ++x)
 			{
 				if (choices.Length > 0)
 				{
@@ -178,7 +178,7 @@ namespace Export
 
 				choices += nMtIrMUTyu(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x, false);
 
-				string st = hJXI9bdata(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x);
+				string st = GetInheritedValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x);
 				if (st.Length > maxLength)
 					maxLength = st.Length;
 
@@ -189,16 +189,16 @@ namespace Export
 				objArray[0] = obj;
 				objArray[1] = (char)(97 + x);
 				objArray[2] = StringTable.StringTable.dRxfdpXGkd(51128);
-				objArray[3] = lm0IGmma3N(eqdI0IQW80(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
+				objArray[3] = lm0IGmma3N(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
 				objArray[4] = StringTable.StringTable.dRxfdpXGkd(9582);
 				identifiersExportText = string.Concat(objArray);
 
-				var text = lm0IGmma3N(eqdI0IQW80(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
+				var text = lm0IGmma3N(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
 				var encode = EdqICgFqwD(text);
 				choicesExportText += StringTable.StringTable.dRxfdpXGkd(58016) + encode + StringTable.StringTable.dRxfdpXGkd(56864);
 			}
 
-			string successText = nQuIoQhZ2C(typeNode, 380, false, encodeValues);
+			string successText = GetEncodedValue(typeNode, 380, false, encodeValues);
 
 			string failureText = y0wIO5v0l6(typeNode, 380, false, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 
