@@ -151,7 +151,7 @@ namespace Export
 					bulkMarkup += BuildSizedTag(mediaFile);
 					secondMarkup += BuildSizeParameters(mediaFile);
 					mediaPrefix = StringTable.StringTable.dRxfdpXGkd(45182) + mediaFile + StringTable.StringTable.dRxfdpXGkd(45200);
-					mediaReference = StringTable.StringTable.dRxfdpXGkd(45210) + EdqICgFqwD(StringTable.StringTable.dRxfdpXGkd(45226) + mediaFile) + StringTable.StringTable.dRxfdpXGkd(9582);
+					mediaReference = StringTable.StringTable.dRxfdpXGkd(45210) + EscapeScriptText(StringTable.StringTable.dRxfdpXGkd(45226) + mediaFile) + StringTable.StringTable.dRxfdpXGkd(9582);
 				}
 			}
 			secondMarkup += extraMarkup;
@@ -195,7 +195,7 @@ namespace Export
 			markup += StringTable.StringTable.dRxfdpXGkd(44028);
 			thirdMarkup += questionNumber + StringTable.StringTable.dRxfdpXGkd(45722) + mediaPrefix + identifier + StringTable.StringTable.dRxfdpXGkd(9582);
 			thirdMarkup += BuildSectionText(itemNode, settingsNode, idSuffix, StringTable.StringTable.dRxfdpXGkd(20160), false, "");
-			appendedMarkup += StringTable.StringTable.dRxfdpXGkd(45730) + EdqICgFqwD(identifier) + StringTable.StringTable.dRxfdpXGkd(43240) + Bp7IYALqBN() + StringTable.StringTable.dRxfdpXGkd(45760) + ReadNumericValue(itemNode, settingsNode) + StringTable.StringTable.dRxfdpXGkd(45782) + mediaReference;
+			appendedMarkup += StringTable.StringTable.dRxfdpXGkd(45730) + EscapeScriptText(identifier) + StringTable.StringTable.dRxfdpXGkd(43240) + NextScriptId() + StringTable.StringTable.dRxfdpXGkd(45760) + ReadNumericValue(itemNode, settingsNode) + StringTable.StringTable.dRxfdpXGkd(45782) + mediaReference;
 			if (!closingFirst)
 			{
 				markup += closingMarkup;

@@ -46,8 +46,8 @@ namespace Export
 					+ lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count))
 					+ StringTable.StringTable.dRxfdpXGkd(9582);
 				scriptList = scriptList + StringTable.StringTable.dRxfdpXGkd(68450)
-					+ EdqICgFqwD(lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
-					+ StringTable.StringTable.dRxfdpXGkd(43240) + Bp7IYALqBN() + StringTable.StringTable.dRxfdpXGkd(68464);
+					+ EscapeScriptText(lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
+					+ StringTable.StringTable.dRxfdpXGkd(43240) + NextScriptId() + StringTable.StringTable.dRxfdpXGkd(68464);
 			}
 
 			XmlNodeList children = node.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(1802)).ChildNodes;

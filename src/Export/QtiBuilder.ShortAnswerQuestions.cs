@@ -194,7 +194,7 @@ namespace Export
 				identifiersExportText = string.Concat(objArray);
 
 				var text = lm0IGmma3N(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
-				var encode = EdqICgFqwD(text);
+				var encode = EscapeScriptText(text);
 				choicesExportText += StringTable.StringTable.dRxfdpXGkd(58016) + encode + StringTable.StringTable.dRxfdpXGkd(56864);
 			}
 
