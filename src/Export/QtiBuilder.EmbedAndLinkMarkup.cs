@@ -65,7 +65,7 @@ namespace Export
 			string typeText = xNpIL63oRq(itemNode, settingsNode, 340, encodeValues);
 			string bulkText = gOaIbWxS24(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 			string secondText = mk0I47dgOG(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
-			string identifier = lm0IGmma3N(GetInheritedRawValue(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0));
+			string identifier = CleanText(GetInheritedRawValue(itemNode, settingsNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0));
 			identifier += idSuffix;
 			bool shuffle = ReadSettingValue(settingsNode, 414, false, StringTable.StringTable.dRxfdpXGkd(7334), 0).ToLower().Equals(StringTable.StringTable.dRxfdpXGkd(970));
 			if (!shuffle && RetryCount < 2)

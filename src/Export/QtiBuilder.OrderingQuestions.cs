@@ -43,10 +43,10 @@ namespace Export
 				matches.Add(gOaIbWxS24(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count, encodeValues));
 				letters = letters + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(43240);
 				valueList = valueList + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(51128)
-					+ lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count))
+					+ CleanText(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count))
 					+ StringTable.StringTable.dRxfdpXGkd(9582);
 				scriptList = scriptList + StringTable.StringTable.dRxfdpXGkd(68450)
-					+ EscapeScriptText(lm0IGmma3N(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
+					+ EscapeScriptText(CleanText(GetInheritedRawValue(node, rootNode, 370, StringTable.StringTable.dRxfdpXGkd(7334), count)))
 					+ StringTable.StringTable.dRxfdpXGkd(43240) + NextScriptId() + StringTable.StringTable.dRxfdpXGkd(68464);
 			}
 
@@ -62,7 +62,7 @@ namespace Export
 					matches.Add(RenderChildren(children.Item(i)));
 					letters = letters + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(43240);
 					valueList = valueList + (char)(97 + count) + StringTable.StringTable.dRxfdpXGkd(51128)
-						+ lm0IGmma3N(RenderNodeBody(children.Item(i))) + StringTable.StringTable.dRxfdpXGkd(9582);
+						+ CleanText(RenderNodeBody(children.Item(i))) + StringTable.StringTable.dRxfdpXGkd(9582);
 					count++;
 				}
 			}

@@ -63,7 +63,7 @@ namespace Export
 			string respondCorrect = jU0IRfnjTJ(typeNode, 377, false, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 			string weighting = ReadSettingValue(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 0);
 			string scoring = ReadSettingValue(typeNode, 362, false, StringTable.StringTable.dRxfdpXGkd(7334), 1);
-			string answerOrder = lm0IGmma3N(xNpIL63oRq(xn, typeNode, 340, encodeValues));
+			string answerOrder = CleanText(xNpIL63oRq(xn, typeNode, 340, encodeValues));
 			string answerOrderText = mk0I47dgOG(xn, typeNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
 
 			string answerOrderValue = gOaIbWxS24(xn, typeNode, 340, StringTable.StringTable.dRxfdpXGkd(7334), 0, encodeValues);
@@ -189,11 +189,11 @@ namespace Export
 				objArray[0] = obj;
 				objArray[1] = (char)(97 + x);
 				objArray[2] = StringTable.StringTable.dRxfdpXGkd(51128);
-				objArray[3] = lm0IGmma3N(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
+				objArray[3] = CleanText(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
 				objArray[4] = StringTable.StringTable.dRxfdpXGkd(9582);
 				identifiersExportText = string.Concat(objArray);
 
-				var text = lm0IGmma3N(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
+				var text = CleanText(GetInheritedRawValue(xn, typeNode, 342, StringTable.StringTable.dRxfdpXGkd(7334), x));
 				var encode = EscapeScriptText(text);
 				choicesExportText += StringTable.StringTable.dRxfdpXGkd(58016) + encode + StringTable.StringTable.dRxfdpXGkd(56864);
 			}
