@@ -19,8 +19,8 @@ namespace Export
             {
                 string c = e.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
                 XmlNode node = xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
-                DataRow dataRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)323);
-                string conditionalRules = PropertyShared.GetValue(e, node, dataRow, namespaceManager, (Control)null, false);
+                DataRow dataRow = DataAccess.dsNodeSystem.Properties.Rows.Find(323);
+                string conditionalRules = PropertyShared.GetValue(e, node, dataRow, namespaceManager, null, false);
                 string text = "";
                 string text2 = "";
                 string text3 = "";
@@ -162,10 +162,10 @@ namespace Export
             {
                 string str = e.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
                 XmlNode node = xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
-                DataRow dataRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)299);
-                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, (Control)null, false);
-                DataRow row2 = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)298);
-                string str3 = PropertyShared.GetValue(e, node, row2, namespaceManager, (Control)null, false);
+                DataRow dataRow = DataAccess.dsNodeSystem.Properties.Rows.Find(299);
+                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, null, false);
+                DataRow row2 = DataAccess.dsNodeSystem.Properties.Rows.Find(298);
+                string str3 = PropertyShared.GetValue(e, node, row2, namespaceManager, null, false);
                 string str5 = "";
                 if (str3.Length > 0)
                 {
@@ -206,16 +206,16 @@ namespace Export
             {
                 string str = e.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
                 XmlNode node = xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
-                DataRow dataRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)301);
-                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, (Control)null, false);
-                DataRow row2 = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)302);
-                string str3 = PropertyShared.GetValue(e, node, row2, namespaceManager, (Control)null, false);
+                DataRow dataRow = DataAccess.dsNodeSystem.Properties.Rows.Find(301);
+                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, null, false);
+                DataRow row2 = DataAccess.dsNodeSystem.Properties.Rows.Find(302);
+                string str3 = PropertyShared.GetValue(e, node, row2, namespaceManager, null, false);
                 if (str3.Length < 1)
                 {
                     str3 = row2[StringTable.StringTable.dRxfdpXGkd(9740)].ToString();
                 }
-                DataRow propertyRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)300);
-                string localStaticID = PropertyShared.GetValue(e, node, propertyRow, namespaceManager, (Control)null, false);
+                DataRow propertyRow = DataAccess.dsNodeSystem.Properties.Rows.Find(300);
+                string localStaticID = PropertyShared.GetValue(e, node, propertyRow, namespaceManager, null, false);
                 if (localStaticID.Length < 1)
                 {
                     y = "";
@@ -277,8 +277,8 @@ namespace Export
             {
                 string str = e.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
                 XmlNode node = xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
-                DataRow dataRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)308);
-                string conditionalRules = PropertyShared.GetValue(e, node, dataRow, namespaceManager, (Control)null, false);
+                DataRow dataRow = DataAccess.dsNodeSystem.Properties.Rows.Find(308);
+                string conditionalRules = PropertyShared.GetValue(e, node, dataRow, namespaceManager, null, false);
                 string rowFilter2;
                 string localStaticID;
                 string str7;
@@ -345,15 +345,15 @@ namespace Export
                     }
                     str7 = string.Format(StringTable.StringTable.dRxfdpXGkd(13084), EscapeString(localStaticID), str10);
                 }
-                DataRow row = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)213);
-                str11 = PropertyShared.GetValue(e, node, row, namespaceManager, (Control)null, false);
+                DataRow row = DataAccess.dsNodeSystem.Properties.Rows.Find(213);
+                str11 = PropertyShared.GetValue(e, node, row, namespaceManager, null, false);
                 str11 = BuildPathReference(str11);
-                row2 = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)214);
-                str12 = PropertyShared.GetValue(e, node, row2, namespaceManager, (Control)null, false);
+                row2 = DataAccess.dsNodeSystem.Properties.Rows.Find(214);
+                str12 = PropertyShared.GetValue(e, node, row2, namespaceManager, null, false);
                 str12 = BuildPathReference(str12);
                 e.SelectSingleNode(string.Format(StringTable.StringTable.dRxfdpXGkd(13126), StringTable.StringTable.dRxfdpXGkd(13194)));
-                propertyRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)215);
-                str14 = PropertyShared.GetValue(e, node, propertyRow, namespaceManager, (Control)null, false);
+                propertyRow = DataAccess.dsNodeSystem.Properties.Rows.Find(215);
+                str14 = PropertyShared.GetValue(e, node, propertyRow, namespaceManager, null, false);
                 char[] chArray2 = new char[] { ';' };
                 strArray2 = str14.Split(chArray2);
                 str15 = strArray2[0];
@@ -368,11 +368,11 @@ namespace Export
             {
                 string localID = e.Attributes[StringTable.StringTable.dRxfdpXGkd(6952)].Value;
                 XmlNode node = xmlDocument.DocumentElement.SelectSingleNode(StringTable.StringTable.dRxfdpXGkd(9326));
-                DataRow dataRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)287);
-                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, (Control)null, false);
+                DataRow dataRow = DataAccess.dsNodeSystem.Properties.Rows.Find(287);
+                string str2 = PropertyShared.GetValue(e, node, dataRow, namespaceManager, null, false);
                 str2 = EscapeString(str2);
-                DataRow row2 = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find((object)288);
-                bool flag = bool.Parse(PropertyShared.GetValue(e, node, row2, namespaceManager, (Control)null, false));
+                DataRow row2 = DataAccess.dsNodeSystem.Properties.Rows.Find(288);
+                bool flag = bool.Parse(PropertyShared.GetValue(e, node, row2, namespaceManager, null, false));
                 y = string.Format(y, DynamicContent.GetIdentName(str2, localID), flag);
             }
         }

@@ -62,9 +62,9 @@ namespace Export
 
             string nodeId = n.Attributes[Strings.GetString(6952)].Value;
             string nodeHTML = GetPropertyValue(processNode, 25, false, Strings.GetString(7334), 0);
-            DataRow timeLimitRow = ((DataTable)DataAccess.dsNodeSystem.Properties).Rows.Find(226);
+            DataRow timeLimitRow = DataAccess.dsNodeSystem.Properties.Rows.Find(226);
             int timeLimit = 0;
-            timeLimit = ParseDurationSeconds(Shared.PropertyShared.GetValue(n, processNode, timeLimitRow, namespaceManager, (Control)null, false));
+            timeLimit = ParseDurationSeconds(Shared.PropertyShared.GetValue(n, processNode, timeLimitRow, namespaceManager, null, false));
             string licenseNote = "";
             headerText = Strings.GetString(13306);
             if (!Shared.Miscellenous.Utilities.IsBasicLicense())

@@ -192,7 +192,7 @@ namespace Export
             string nodeId = node.Attributes[StringTable.Get(6952)].Value;
 
             DataRow drProperties = Shared.DAL.DataAccess.dsNodeSystem.Properties.Rows.Find(107);
-            string itemValue = Shared.PropertyShared.GetValue(node, propertiesNode, drProperties, namespaceManager, (Control)null, false);
+            string itemValue = Shared.PropertyShared.GetValue(node, propertiesNode, drProperties, namespaceManager, null, false);
             itemValue = Shared.Miscellenous.HttpUtility.ExtractUrlEncodedValue(itemValue, StringTable.Get(7334), 0);
 
             string originalValue = getPropertyValue(node, propertiesNode, 107, StringTable.Get(7334), 0, encodeValues);
@@ -201,7 +201,7 @@ namespace Export
             itemValue = EscapeString(itemValue);
 
             DataRow drTimer = Shared.DAL.DataAccess.dsNodeSystem.Properties.Rows.Find(264);
-            string timerValue = Shared.PropertyShared.GetValue(node, propertiesNode, drTimer, namespaceManager, (Control)null, false);
+            string timerValue = Shared.PropertyShared.GetValue(node, propertiesNode, drTimer, namespaceManager, null, false);
             int questionTimerSeconds = ParseDurationSeconds(timerValue);
 
             string identName = Shared.Dynamics.DynamicContent.GetIdentName(itemValue, nodeId);
