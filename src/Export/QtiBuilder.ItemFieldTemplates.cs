@@ -28,7 +28,6 @@ namespace Export {
 			strResult = String.Format(strResult, strConcept, this.labelSuffix, identifier + strTaskType, strConcept, this.labelPrefix, 
 				(durTotal > 0) ? String.Format("<itemTemplate>{0}</itemTemplate>", durTotal) : ""
 				, strRespCardinality, strRespBaseType, strFieldTitle, strDriver, strToolType, strRespID);
-			strResult = strResult + "";
 		}
 
 		private int ParseDurationSeconds(string strResult) {
