@@ -34,29 +34,16 @@ namespace Autodesk.Revit.DB
 
     public class ViewNode
     {
-        internal ViewNode(ElementId viewId)
-        {
-            ViewId = viewId;
-        }
-
-        public ElementId ViewId { get; }
         public int LevelOfDetail { get; set; }
     }
 
     public class InstanceNode
     {
-        private readonly ElementId symbolId;
         private readonly Transform transform;
 
-        internal InstanceNode(ElementId symbolId, Transform transform)
+        internal InstanceNode(Transform transform)
         {
-            this.symbolId = symbolId;
             this.transform = transform;
-        }
-
-        public ElementId GetSymbolId()
-        {
-            return symbolId;
         }
 
         public Transform GetTransform()
@@ -200,7 +187,7 @@ namespace Autodesk.Revit.DB
             {
                 return;
             }
-            ViewNode viewNode = new ViewNode(view.Id);
+            ViewNode viewNode = new ViewNode();
             if (context.OnViewBegin(viewNode) == RenderNodeAction.Proceed)
             {
                 ExportElements(document);
@@ -236,7 +223,7 @@ namespace Autodesk.Revit.DB
             RevitLinkInstance link = element as RevitLinkInstance;
             if (instance != null)
             {
-                InstanceNode node = new InstanceNode(instance.Symbol.Id, instance.GetTransform());
+                InstanceNode node = new InstanceNode(instance.GetTransform());
                 if (context.OnInstanceBegin(node) == RenderNodeAction.Proceed)
                 {
                     if (instance.Symbol.IsRpc)

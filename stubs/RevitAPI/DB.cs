@@ -237,11 +237,6 @@ namespace Autodesk.Revit.DB
         public View(Document document, int id) : base(document, id)
         {
         }
-
-        public string ViewName
-        {
-            get { return Name; }
-        }
     }
 
     public class View3D : View
